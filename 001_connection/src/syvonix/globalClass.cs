@@ -1,0 +1,24 @@
+namespace syvonix
+{
+  /// <summary>
+  /// Process-wide static settings shared by every caller; nothing resets them, so values set by one
+  /// run stay until the process exits.
+  /// </summary>
+  public class globalClass
+  {
+    public static int parentID = 0;
+    public static string email = "";
+    public static string password = "";
+    public static int accountID = 0;
+    public static int userID = 0;
+    public static double speedKPH = 0.0;
+    public static int assetGroupID = 0;
+    public static int assetID = 0;
+    public static string apiKey = "";
+    public static string userName = "";
+    public static string password1 = "";
+    public static string hostName = "";
+    public static string mySqlpassword = "";
+    public static string path = "";
+  }
+}

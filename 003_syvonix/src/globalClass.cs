@@ -1,0 +1,38 @@
+using System.Windows;
+
+
+namespace syvonix
+{
+    /// <summary>
+    /// Process-wide state held in static fields. Every screen reads the same values, and nothing in
+    /// this class resets them between uses.
+    /// </summary>
+    public class globalClass
+    {
+        public globalClass()
+        {
+
+        }
+        public static int parentID = 0;
+        public static string email = "";
+        public static string password = "";
+        public static int accountID = 0;
+        public static int userID = 0;
+        public static double speedKPH = 0;
+        public static int assetGroupID = 0;
+        public static int assetID = 0;
+        public static string apiKey = "";
+
+        public static string userName = "";
+        public static string password1 = "";
+        public static string hostName = "";
+        public static string mySqlpassword = "";
+        public static string path = "";
+
+        public static string startdatetime = "";
+        public static string enddatetime = "";
+        public static string file = "notepad.EXE";
+
+    }
+
+}
