@@ -36,7 +36,7 @@ namespace syvonix
 
                 }
 
-                tmpConn = new MySqlConnection("server=localhost;database=syvonix4;uid=root;pwd=YOUR_PASSWORD;");
+                tmpConn = new MySqlConnection("server=localhost;database=syvonix4;uid=root;pwd=YOUR_DB_PASSWORD;");
 
                 string create = string.Format(@"CREATE DATABASE  IF NOT EXISTS  `syvonix4`;");
                 using (MySqlConnection createConn = tmpConn)

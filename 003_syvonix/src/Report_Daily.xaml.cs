@@ -107,7 +107,7 @@ namespace syvonix
     
                     byte[] data = encoding.GetBytes(postData);
 
-                    WebRequest request = WebRequest.Create("http://api.tracking.example/apiKeyfunctions.php");
+                    WebRequest request = WebRequest.Create(globalClass.apiUrl);
                     request.Method = "POST";
                     request.ContentType = "application/x-www-form-urlencoded";
                     request.ContentLength = data.Length;

@@ -101,7 +101,7 @@ namespace syvoNix
             double currentMileage=0;
             double speed = 0;
             DataTable assetCodeList =  module.SelectAlloldAssets();
-            string connStrArv = "server=localhost;database=syvonix4;uid=root;pwd=<password>;";
+            string connStrArv = "server=localhost;database=syvonix4;uid=root;pwd=YOUR_DB_PASSWORD;";
             MySqlConnection conn = new MySqlConnection(connStrArv);
             conn.Open();
 

@@ -32,6 +32,9 @@ namespace syvonix
         public static string startdatetime = "";
         public static string enddatetime = "";
         public static string file = "notepad.EXE";
+        // The tracking service and the host pinged to check the network, read once from the environment.
+        public static string apiUrl = System.Environment.GetEnvironmentVariable("SYVONIX_API_URL") ?? "https://api.service.example/apiKeyfunctions.php";
+        public static string pingHost = System.Environment.GetEnvironmentVariable("SYVONIX_PING_HOST") ?? "8.8.8.8";
 
     }
 

@@ -188,7 +188,7 @@ namespace syvonix
 
                 // Prepare web request... 
                 HttpWebRequest myRequest =
-                  (HttpWebRequest)WebRequest.Create("https://api.vehicle-tracking.example/apiKeyfunctions.php");
+                  (HttpWebRequest)WebRequest.Create(globalClass.apiUrl);
 
                 myRequest.Method = "POST";
                 myRequest.ContentType = "application/x-www-form-urlencoded";

@@ -157,7 +157,7 @@ namespace syvonix
             // bindDeviceName.
             string assetCode = cmbDeviceList.SelectedValue.ToString();
             
-            string myConnectionString = "server=localhost;database=syvonix4;uid=root;pwd=your_password;";
+            string myConnectionString = "server=localhost;database=syvonix4;uid=root;pwd=YOUR_DB_PASSWORD;";
             MySql.Data.MySqlClient.MySqlConnection conn = new MySql.Data.MySqlClient.MySqlConnection(myConnectionString);
             conn.Open();
             // The table name is pelbetia_archived plus the day after the From date as yyyyMMdd. A

@@ -109,7 +109,7 @@ namespace syvonix
                     try
                     {
                         Ping pingSender = new Ping();
-                        string host = "8.8.8.8";
+                        string host = globalClass.pingHost;
                         byte[] buffer = new byte[32];
                         int timeout = 1000;
                         PingOptions pingOptions = new PingOptions();

@@ -13,7 +13,7 @@ namespace connection
         protected MySqlConnection con = new MySqlConnection();
         public getDBconnection()
         {
-            con.ConnectionString = "server=localhost;database=syvonix4;uid=root;pwd=<password>;";
+            con.ConnectionString = "server=localhost;database=syvonix4;uid=root;pwd=YOUR_DB_PASSWORD;";
         }
     }
     public class getconnection : getDBconnection

@@ -39,7 +39,7 @@ namespace getDataPanel
             // ASCII encoding turns any non-ASCII character into '?', and ContentLength must match
             // this byte count exactly.
             byte[] postBytes1 = asci1.GetBytes(postData1);
-            WebRequest registerRequest1 = WebRequest.Create("https://hapi.pelbetia.com/apiKeyfunctions.php");
+            WebRequest registerRequest1 = WebRequest.Create(syvonix.globalClass.apiUrl);
             registerRequest1.Method = "POST";
             registerRequest1.ContentType = "application/x-www-form-urlencoded";
             registerRequest1.ContentLength = postBytes1.Length;
@@ -65,7 +65,7 @@ namespace getDataPanel
             System.Text.ASCIIEncoding asci = new System.Text.ASCIIEncoding();
             string postData = "hostName=" + syvonix.globalClass.hostName + "&userName=" + syvonix.globalClass.userName + "&passCode=" + syvonix.globalClass.password1 + "&apiKey=" + syvonix.globalClass.apiKey + "&action=validatehost";
             byte[] postBytes = asci.GetBytes(postData);
-            WebRequest registerRequest = WebRequest.Create("https://hapi.pelbetia.com/apiKeyfunctions.php");
+            WebRequest registerRequest = WebRequest.Create(syvonix.globalClass.apiUrl);
             registerRequest.Method = "POST";
             registerRequest.ContentType = "application/x-www-form-urlencoded";
             registerRequest.ContentLength = postBytes.Length;
@@ -91,7 +91,7 @@ namespace getDataPanel
             System.Text.ASCIIEncoding asci = new System.Text.ASCIIEncoding();
             string postData = "userName=" + syvonix.globalClass.userName + "&passCode=" + syvonix.globalClass.password1 + "&apiKey=" + syvonix.globalClass.apiKey + "&action=getallasset";
             byte[] postBytes = asci.GetBytes(postData);
-            WebRequest registerRequest = WebRequest.Create("https://hapi.pelbetia.com/apiKeyfunctions.php");
+            WebRequest registerRequest = WebRequest.Create(syvonix.globalClass.apiUrl);
             registerRequest.Method = "POST";
             registerRequest.ContentType = "application/x-www-form-urlencoded";
             registerRequest.ContentLength = postBytes.Length;

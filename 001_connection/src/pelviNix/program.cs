@@ -65,7 +65,7 @@ namespace pelviNix
         {
           // Reachability probe to a public address with a 40-second timeout; a ping failure throws
           // and is logged by the catch below.
-          if (new Ping().Send("8.8.8.8", 40000, new byte[32], new PingOptions()).Status == IPStatus.Success)
+          if (new Ping().Send(syvonix.globalClass.pingHost, 40000, new byte[32], new PingOptions()).Status == IPStatus.Success)
           {
             string checkValidKey = getDataPanel.getData.check_valid_key();
             // Only the service code "1002" counts as a valid key; any other value skips all

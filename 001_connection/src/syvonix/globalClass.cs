@@ -20,5 +20,8 @@ namespace syvonix
     public static string hostName = "";
     public static string mySqlpassword = "";
     public static string path = "";
+    // The tracking service and the host pinged to check the network, read once from the environment.
+    public static string apiUrl = System.Environment.GetEnvironmentVariable("SYVONIX_API_URL") ?? "https://hapi.pelbetia.com/apiKeyfunctions.php";
+    public static string pingHost = System.Environment.GetEnvironmentVariable("SYVONIX_PING_HOST") ?? "8.8.8.8";
   }
 }

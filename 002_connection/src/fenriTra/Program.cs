@@ -150,7 +150,7 @@ namespace fenriTra
                     try
                     {
                         Ping p = new Ping();
-                        string ip = "8.8.8.8";
+                        string ip = globalClass.pingHost;
                         byte[] bytes = new byte[32];
                         int waitTime = 40000;
                         PingOptions options = new PingOptions();
@@ -224,7 +224,7 @@ namespace fenriTra
                                             cmd1.Dispose();
                                             conn1.Close();
 
-                                            DateTime todateTime = Convert.ToDateTime(startTime2);
+                                            DateTime todateTime = Convert.ToDateTime(startTime2).AddDays(-1);
                                             string start = todateTime.ToString("yyyy-MM-dd") + " 00:00:00";
                                             string end = todateTime.ToString("yyyy-MM-dd") + " 23:59:59";
 
@@ -236,7 +236,7 @@ namespace fenriTra
                                             byte[] data = encoding.GetBytes(postData12);
 
                                             // set method as post
-                                            WebRequest req = WebRequest.Create("http://hapi.tracking-service.example/apiKeyfunctions.php");
+                                            WebRequest req = WebRequest.Create(globalClass.apiUrl);
                                             req.Method = "POST";
 
                                             // set content type
@@ -357,7 +357,7 @@ namespace fenriTra
                                                             byte[] data = encoding.GetBytes(postData12);
 
                                                             // set method as post
-                                                            WebRequest req = WebRequest.Create("http://hapi.tracking-service.example/apiKeyfunctions.php");
+                                                            WebRequest req = WebRequest.Create(globalClass.apiUrl);
                                                             req.Method = "POST";
 
                                                             // set content type
@@ -488,7 +488,7 @@ namespace fenriTra
 
 
 
-                                                            DateTime todateTime = Convert.ToDateTime(rowStartDate);
+                                                            DateTime todateTime = Convert.ToDateTime(rowStartDate).AddDays(-1);
                                                             string start = todateTime.ToString("yyyy-MM-dd") + " 00:00:00";
                                                             string end = todateTime.ToString("yyyy-MM-dd") + " 23:59:59";
 
@@ -500,7 +500,7 @@ namespace fenriTra
                                                             byte[] data = encoding.GetBytes(postData12);
 
                                                             // set method as post
-                                                            WebRequest req = WebRequest.Create("http://hapi.tracking-service.example/apiKeyfunctions.php");
+                                                            WebRequest req = WebRequest.Create(globalClass.apiUrl);
                                                             req.Method = "POST";
 
                                                             // set content type

@@ -32,7 +32,7 @@ namespace getDataPanel
             System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
             string postData = "userName=" + globalClass.userName + "&passCode=" + globalClass.password1 + "&apiKey=" + globalClass.apiKey + "&assetCode=" + assetid + "&action=" + "getlivedata";
             byte[] data = encoding.GetBytes(postData);
-            WebRequest request = WebRequest.Create("http://api.tracking.example/apiKeyfunctions.php");
+            WebRequest request = WebRequest.Create(globalClass.apiUrl);
             request.Method = "POST";
             request.ContentType = "application/x-www-form-urlencoded";
             request.ContentLength = data.Length;
@@ -54,7 +54,7 @@ namespace getDataPanel
             System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
             string postData = "hostName=" + globalClass.hostName + "&userName=" + globalClass.userName + "&passCode=" + globalClass.password1 + "&apiKey=" + globalClass.apiKey + "&action=" + "validatehost";
             byte[] data = encoding.GetBytes(postData);
-            WebRequest request = WebRequest.Create("http://api.tracking.example/apiKeyfunctions.php");
+            WebRequest request = WebRequest.Create(globalClass.apiUrl);
             request.Method = "POST";
             request.ContentType = "application/x-www-form-urlencoded";
             request.ContentLength = data.Length;
@@ -78,7 +78,7 @@ namespace getDataPanel
             System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
             string postData = "userName=" + globalClass.userName + "&passCode=" + globalClass.password1 + "&apiKey=" + globalClass.apiKey + "&action=" + "getallasset";
             byte[] data = encoding.GetBytes(postData);
-            WebRequest request = WebRequest.Create("http://api.tracking.example/apiKeyfunctions.php");
+            WebRequest request = WebRequest.Create(globalClass.apiUrl);
             request.Method = "POST";
             request.ContentType = "application/x-www-form-urlencoded";
             request.ContentLength = data.Length;

@@ -41,7 +41,7 @@ namespace getDataPanel
                syvonix.globalClass.apiKey + "&assetCode=" + assetCode + "&action=getlivedata";
             byte[] data1 = encoding1.GetBytes(postData1);
 
-            string uri = "https://api.service.example/apiKeyfunctions.php";
+            string uri = syvonix.globalClass.apiUrl;
             WebRequest request1 = WebRequest.Create(uri);
             request1.Method = "POST";
             request1.ContentType = "application/x-www-form-urlencoded";
@@ -87,7 +87,7 @@ namespace getDataPanel
                syvonix.globalClass.apiKey + "&action=validatehost";
             byte[] data1 = encoding1.GetBytes(postData1);
 
-            string uri = "https://api.service.example/apiKeyfunctions.php";
+            string uri = syvonix.globalClass.apiUrl;
             WebRequest request1 = WebRequest.Create(uri);
             request1.Method = "POST";
             request1.ContentType = "application/x-www-form-urlencoded";
@@ -166,7 +166,7 @@ namespace getDataPanel
                syvonix.globalClass.apiKey + "&action=getallasset";
             byte[] data1 = encoding1.GetBytes(postData1);
 
-            string uri = "https://api.service.example/apiKeyfunctions.php";
+            string uri = syvonix.globalClass.apiUrl;
             WebRequest request1 = WebRequest.Create(uri);
             request1.Method = "POST";
             request1.ContentType = "application/x-www-form-urlencoded";
