@@ -125,16 +125,16 @@ namespace syvoNix
             dt3 = module.SelectAllAssets();
             // With no selection, Convert.ToString(null) gives "", so an empty assetCode is posted.
             asset = Convert.ToString(cmbDeviceList.SelectedValue);
-            // Every grid row takes its asset code and name from row 0 of this table; the combo
-            // selection only goes into the request.
-            assetname = dt3.Rows[0]["assetName"].ToString();
+            // Every grid row takes the asset code and name of the device selected in the combo,
+            // the same one that goes into the request.
+            assetname = cmbDeviceList.Text;
 
             ASCIIEncoding encoding = new ASCIIEncoding();
             string postData = "userName=" + globalClass.userName + "&passCode=" + globalClass.password1 + "&apiKey=" + globalClass.apiKey + "&assetCode=" + asset + "&startdatetime=" + startDateTime + "&enddatetime=" + endDateTime + "&action=GetDailyReportsByDateNew";
             byte[] data = encoding.GetBytes(postData);
 
             // Prepare web request...
-            WebRequest myRequest = WebRequest.Create("https://api.tracking.example/apiKeyfunctions.php");
+            WebRequest myRequest = WebRequest.Create(globalClass.apiUrl);
             myRequest.Method = "POST";
             myRequest.ContentType = "application/x-www-form-urlencoded";
             // ContentLength must equal the bytes written below, or the request fails.
@@ -201,8 +201,8 @@ namespace syvoNix
                     // maxSpeedDateTime throws if it cannot be parsed.
                     monthlyReport.Add(new monthlyReportList
                     {
-                        assetCode = dt3.Rows[0]["assetCode"].ToString(),
-                        assetName = dt3.Rows[0]["assetName"].ToString(),
+                        assetCode = asset,
+                        assetName = assetname,
                         startLatitude = Convert.ToDouble((string)masReport["startLatitude"]),
                         startLongitude = Convert.ToDouble((string)masReport["startLongitude"]),
                         endLatitude = Convert.ToDouble((string)masReport["endLatitude"]),
