@@ -41,7 +41,11 @@ namespace TrackingService
                 }
                 JObject answer = null;
                 if (context.Request.HttpMethod == "POST" && context.Request.Url.AbsolutePath == "/apiKeyfunctions.php")
-                    answer = Answer(ReadForm(body));
+                {
+                    Dictionary<string, string> form = ReadForm(body);
+                    answer = Answer(form);
+                    Console.WriteLine(Field(form, "action") + " " + (string)answer["success"]);
+                }
                 byte[] bytes = Encoding.UTF8.GetBytes(answer == null ? "" : answer.ToString(Formatting.None));
                 context.Response.StatusCode = answer == null ? 404 : 200;
                 context.Response.ContentType = "application/json";

@@ -1,0 +1,71 @@
+using System;
+using System.Linq;
+using Xunit;
+
+namespace syvonix.Tests
+{
+    /// <summary>pelviNix, the built program, syncing the account of the sample database.</summary>
+    [Collection("workers")]
+    public class PelviNixTests
+    {
+        private readonly Display display;
+
+        public PelviNixTests(Display display)
+        {
+            this.display = display;
+        }
+
+        // The sample database stores one reading of each asset, taken at this time.
+        private static readonly DateTime Stored = new DateTime(2026, 12, 1, 8, 15, 0);
+
+        [Fact]
+        public void Sync_adds_new_readings_and_skips_one_at_the_stored_time()
+        {
+            Suite.FreshDatabase();
+            DateTime fresh = Suite.Today.AddHours(9).AddMinutes(30);
+            using (TrackingService service = new TrackingService(Suite.Account("DEMO-KEY-0001",
+                Suite.Asset("TRK101", "Truck 101 renamed", Stored.AddHours(-2), Stored),
+                Suite.Asset("VAN202", "Van 202", Stored, fresh))))
+            using (Worker worker = new Worker("001_connection", "pelviNix", service, display))
+            {
+                Suite.WaitFor(() => Suite.Query("SELECT * FROM log_deviceeventlog WHERE assetCode='VAN202';").Rows.Count == 2, "the new reading");
+
+                Assert.Equal(new[] { Stored, fresh }, Suite.Query("SELECT deviceTime FROM log_deviceeventlog WHERE assetCode='VAN202' ORDER BY logID;")
+                    .Rows.Cast<System.Data.DataRow>().Select(r => (DateTime)r[0]));
+                Assert.Single(Suite.Column("SELECT logID FROM log_deviceeventlog WHERE assetCode='TRK101';"));
+                Assert.Equal(fresh, (DateTime)Suite.Query("SELECT deviceTime FROM log_devicecurrenteventlog WHERE assetCode='VAN202';").Rows[0][0]);
+                Assert.Equal(fresh, Convert.ToDateTime(Suite.Column("SELECT deviceTime FROM db_currentlog WHERE assetCode='VAN202';").Single()));
+                // The service's name for an asset is copied to each table that holds it.
+                foreach (string table in new[] { "db_accountasset", "accountdevice", "db_currentlog", "db_olddatalog" })
+                    Assert.Equal("Truck 101 renamed", Suite.Column("SELECT assetName FROM " + table + " WHERE assetCode='TRK101';").Single());
+                Assert.Equal(2, worker.Log.Count(line => line == "success3"));
+            }
+        }
+
+        [Fact]
+        public void Nothing_is_written_when_the_key_is_refused_or_no_profile_is_active()
+        {
+            Suite.FreshDatabase();
+            string before = Suite.Snapshot();
+            using (TrackingService service = new TrackingService(Suite.Account("ANOTHER-KEY", Suite.Asset("TRK101", "Truck 101", Suite.Today))))
+            using (Worker worker = new Worker("001_connection", "pelviNix", service, display))
+            {
+                Suite.WaitFor(() => service.Answered.Contains("validatehost 1003"), "the refused key");
+                System.Threading.Thread.Sleep(2000);
+                Assert.Equal(before, Suite.Snapshot());
+                Assert.DoesNotContain("success1", worker.Log);
+            }
+
+            Suite.Execute("UPDATE db_profileaccount SET status='INACTIVE';");
+            before = Suite.Snapshot();
+            using (TrackingService service = new TrackingService(Suite.Account("DEMO-KEY-0001", Suite.Asset("TRK101", "Truck 101", Suite.Today))))
+            using (Worker worker = new Worker("001_connection", "pelviNix", service, display))
+            {
+                Suite.WaitFor(() => worker.Log.Contains("success"), "the worker to read the profile");
+                System.Threading.Thread.Sleep(2000);
+                Assert.Equal(before, Suite.Snapshot());
+                Assert.DoesNotContain(service.Answered, line => !line.Contains("listening"));
+            }
+        }
+    }
+}
