@@ -82,10 +82,10 @@ namespace syvonix.Tests
 
             // TRK101 was stopped while it inserted yesterday's readings into today's table.
             DateTime yesterday = today.AddDays(-1);
-            Suite.Execute("DELETE FROM db_olddatalog WHERE assetCode<>'TRK101';");
+            Suite.Execute("DELETE FROM db_olddatalog WHERE assetCode<>@p0;", "TRK101");
             Suite.Execute("UPDATE db_olddatalog SET startTime=@p0, endTime=@p1;", today.ToString(), InProgress);
             Suite.Execute("CREATE TABLE " + Table(today) + " (logID int NOT NULL AUTO_INCREMENT, logTime datetime NOT NULL, assetCode varchar(45), deviceTime datetime NOT NULL, latitude double, latitudePole char(1) DEFAULT 'N', longitude double, longitudePole char(1) DEFAULT 'E', speedKPH double, heading double, batteryLevel double, mileAge double NOT NULL DEFAULT '0', assetName varchar(32), displayName varchar(32), rawInputs varchar(45), PRIMARY KEY (logID));");
-            Suite.Execute("INSERT INTO " + Table(today) + "(logTime, assetCode, deviceTime, assetName) VALUES(@p0, 'TRK101', @p0, 'Truck 101');", yesterday.AddHours(8));
+            Suite.Execute("INSERT INTO " + Table(today) + "(logTime, assetCode, deviceTime, assetName) VALUES(@p0, @p1, @p0, @p2);", yesterday.AddHours(8), "TRK101", "Truck 101");
             using (TrackingService service = new TrackingService(Suite.Account("DEMO-KEY-0001",
                 Suite.Asset("TRK101", "Truck 101", yesterday.AddHours(8), yesterday.AddHours(18), today.AddHours(7)))))
             using (Worker worker = new Worker("002_connection", "fenriTra", service, display))

@@ -28,7 +28,7 @@ namespace syvonix.Tests
 
         private static void Event(string assetCode, DateTime deviceTime, string rawInputs = "10000000")
         {
-            Suite.Execute("INSERT INTO log_deviceeventlog(logTime,assetCode,deviceTime,latitude,longitude,speedKPH,heading,batteryLevel,mileAge,displayName,lastUpdatedAt,rawInputs) VALUES(@p1,@p0,@p1,30.7,76.7,0,0,12,10,'',@p1,@p2);", assetCode, deviceTime, rawInputs);
+            Suite.Execute("INSERT INTO log_deviceeventlog(logTime,assetCode,deviceTime,latitude,longitude,speedKPH,heading,batteryLevel,mileAge,displayName,lastUpdatedAt,rawInputs) VALUES(@p1,@p0,@p1,@p3,@p3,@p3,@p3,@p3,@p3,@p4,@p1,@p2);", assetCode, deviceTime, rawInputs, 1.5, "");
         }
 
         /// <summary>superLogin's steps: validate the key, store the profile, the assets and their readings.</summary>
@@ -79,7 +79,7 @@ namespace syvonix.Tests
             Assert.Equal(new[] { "TRK101", "VAN202" }, Codes(devices));
             Assert.All(devices.Rows.Cast<DataRow>(), r => Assert.Equal(reading, (DateTime)r["deviceTime"]));
             Assert.Equal(new[] { "1", "1" }, Suite.Column("SELECT count(*) FROM log_deviceeventlog GROUP BY assetCode;"));
-            Assert.Equal(reading.ToString("yyyy-MM-dd HH:mm:ss"), Suite.Column("SELECT deviceTime FROM db_currentlog WHERE assetCode='TRK101';").Single());
+            Assert.Equal(reading.ToString("yyyy-MM-dd HH:mm:ss"), Suite.Column("SELECT deviceTime FROM db_currentlog WHERE assetCode=@p0;", "TRK101").Single());
         }
 
         [Fact]
@@ -93,16 +93,16 @@ namespace syvonix.Tests
             module.updateLogindetail(login.AddDays(1), "demo", "wrong");
             Assert.Equal(login, (DateTime)module.loginUser1().Rows[0]["lastlogindate"]);
 
-            Suite.Execute("UPDATE db_profileaccount SET status='INACTIVE';");
+            Suite.Execute("UPDATE db_profileaccount SET status=@p0;", "INACTIVE");
             Assert.Empty(module.loginUser("demo", "demo123").Rows);
         }
 
         [Fact]
         public void Dashboard_and_current_status_join_each_asset_to_its_current_reading()
         {
-            Suite.Execute("INSERT INTO db_accountasset(assetName,assetCode,status) VALUES('Bus 303','BUS303','ACTIVE'),('Car 404','CAR404','INACTIVE');");
-            Suite.Execute("INSERT INTO log_devicecurrenteventlog(logTime,assetCode,deviceTime,latitude,longitude,speedKPH,heading,batteryLevel,mileAge,lastUpdatedAt,rawInputs) VALUES(@p0,'CAR404',@p0,30.7,76.7,0,0,12,10,@p0,'10000000');", Suite.Today);
-            Suite.Execute("UPDATE log_devicecurrenteventlog SET deviceTime=now() - INTERVAL 10 MINUTE WHERE assetCode='TRK101';");
+            Suite.Execute("INSERT INTO db_accountasset(assetName,assetCode,status) VALUES(@p0,@p1,@p2),(@p3,@p4,@p5);", "Bus 303", "BUS303", "ACTIVE", "Car 404", "CAR404", "INACTIVE");
+            Suite.Execute("INSERT INTO log_devicecurrenteventlog(logTime,assetCode,deviceTime,latitude,longitude,speedKPH,heading,batteryLevel,mileAge,lastUpdatedAt,rawInputs) VALUES(@p0,@p1,@p0,@p2,@p2,@p2,@p2,@p2,@p2,@p0,@p3);", Suite.Today, "CAR404", 1.5, "10000000");
+            Suite.Execute("UPDATE log_devicecurrenteventlog SET deviceTime=@p0 WHERE assetCode=@p1;", DateTime.Now.AddMinutes(-10), "TRK101");
 
             // Every asset that has a current reading, whatever its status; BUS303 has none.
             DataTable devices = module.selectDeviceList();
@@ -153,7 +153,7 @@ namespace syvonix.Tests
         [Fact]
         public void Assets_lists_the_active_assets_only()
         {
-            Suite.Execute("INSERT INTO db_accountasset(assetName,assetCode,status) VALUES('Car 404','CAR404','INACTIVE');");
+            Suite.Execute("INSERT INTO db_accountasset(assetName,assetCode,status) VALUES(@p0,@p1,@p2);", "Car 404", "CAR404", "INACTIVE");
             Assert.Equal(new[] { "TRK101", "VAN202" }, Codes(module.selectAsset(0)));
         }
     }
