@@ -63,7 +63,7 @@ namespace pelviNix
         syvonix.globalClass.userID = Convert.ToInt32(dataTable.Rows[0]["profileID"].ToString());
         try
         {
-          // Reachability probe to a public address with a 40-second timeout; a ping failure throws
+          // Reachability probe to the ping host with a 40-second timeout; a ping failure throws
           // and is logged by the catch below.
           if (new Ping().Send(syvonix.globalClass.pingHost, 40000, new byte[32], new PingOptions()).Status == IPStatus.Success)
           {
