@@ -1,8 +1,8 @@
 // Stand-in for the tracking web service (apiKeyfunctions.php), which cannot be reached here.
 // Usage: TrackingService.exe <port> <data.json>
 // It listens on 127.0.0.1:<port> and answers the form posts that the suite sends to
-// /apiKeyfunctions.php (action validatehost, getallasset, getlivedata, routeplayback), each
-// computed from the data file:
+// /apiKeyfunctions.php (action validatehost, getallasset, getlivedata, routeplayback,
+// GetDailyReportsByDateNew), each computed from the data file:
 //   { "accounts": [ { "userName", "passCode", "apiKey", "hostName",
 //                     "assets": [ { "assetCode", "assetName", "readings": [ { "deviceTime", "latitude",
 //                       "longitude", "speedKPH", "heading", "batteryLevel", "mileAge", "displayName",
@@ -86,6 +86,11 @@ namespace TrackingService
             return DateTime.Parse((string)reading["deviceTime"], CultureInfo.InvariantCulture);
         }
 
+        private static double Number(JObject reading, string name)
+        {
+            return double.Parse((string)reading[name], CultureInfo.InvariantCulture);
+        }
+
         /// <summary>A reading with every value as a string, and the asset's name beside it.</summary>
         private static JObject Reading(JObject asset, JObject reading)
         {
@@ -131,6 +136,33 @@ namespace TrackingService
                     JObject playback = route.Count > 0 ? Result("1001", route.Count + " readings") : Result("2002", "no data found");
                     playback["count"] = new JArray(route);
                     return playback;
+                case "GetDailyReportsByDateNew":
+                    // One summary a day of the window; an end with no time of day covers that whole day.
+                    string end = Field(form, "enddatetime");
+                    DateTime first = DateTime.Parse(Field(form, "startdatetime"), CultureInfo.InvariantCulture);
+                    DateTime last = DateTime.Parse(end, CultureInfo.InvariantCulture);
+                    if (!end.Contains(":"))
+                        last = last.AddDays(1).AddTicks(-1);
+                    JObject reportAsset = assets.FirstOrDefault(a => (string)a["assetCode"] == Field(form, "assetCode"));
+                    JArray days = new JArray();
+                    if (reportAsset != null)
+                        foreach (IGrouping<DateTime, JObject> day in reportAsset["readings"].Children<JObject>()
+                            .Where(r => Time(r) >= first && Time(r) <= last).OrderBy(Time).GroupBy(r => Time(r).Date))
+                        {
+                            JObject start = day.First(), stop = day.Last();
+                            JObject fastest = day.OrderByDescending(r => Number(r, "speedKPH")).First();
+                            days.Add(new JObject {
+                                { "startLatitude", (string)start["latitude"] }, { "startLongitude", (string)start["longitude"] },
+                                { "startDeviceTime", (string)start["deviceTime"] },
+                                { "endLatitude", (string)stop["latitude"] }, { "endLongitude", (string)stop["longitude"] },
+                                { "endDeviceTime", (string)stop["deviceTime"] },
+                                { "maxSpeed", (string)fastest["speedKPH"] }, { "maxSpeedDateTime", (string)fastest["deviceTime"] },
+                                { "maxSpeedLatitude", (string)fastest["latitude"] }, { "maxSpeedLongitude", (string)fastest["longitude"] },
+                                // mileAge is in metres; the reports show km.
+                                { "distance", ((Number(stop, "mileAge") - Number(start, "mileAge")) / 1000).ToString(CultureInfo.InvariantCulture) },
+                                { "reportDate", day.Key.ToString("yyyy-MM-dd") } });
+                        }
+                    return new JObject { { "response", new JObject { { "data", days } } } };
                 default:
                     return Result("1004", "unknown action " + action);
             }
