@@ -22,16 +22,16 @@ CREATE TABLE log_deviceeventlog (  `logID` int(20) NOT NULL AUTO_INCREMENT,  `lo
 
 INSERT INTO db_profileaccount(userName,password,host_Name,apiKey,lastlogindate,currentdate,status,dataSync) VALUES('demo','demo123','DEMO-PC','DEMO-KEY-0001','2026-11-30 18:00:00','2026-11-30 18:00:00','ACTIVE','Enable');
 
-INSERT INTO db_accountasset(assetName,assetCode,status) VALUES('Truck 101','TRK101','ACTIVE');
-INSERT INTO accountdevice(assetCode,pollTime,minTimeToStoppage,minTimeToUnreachable,status,assetName) VALUES('TRK101',10,300,1800,'Active','Truck 101');
-INSERT INTO db_currentlog(assetCode,deviceTime,updatelogTime,assetName) VALUES('TRK101','2026-12-01 08:15:00','2026-11-30 18:00:00','Truck 101');
-INSERT INTO db_olddatalog(assetCode,deviceTime,startTime,endTime,assetName) VALUES('TRK101','1000-01-01 00:00:00','2026-11-30','2026-11-30','Truck 101');
-INSERT INTO log_devicecurrenteventlog(logTime,assetCode,deviceTime,latitude,longitude,speedKPH,heading,batteryLevel,mileAge,lastUpdatedAt,rawInputs) VALUES('2026-12-01 08:15:00','TRK101','2026-12-01 08:15:00',30.7329,76.7794,42,0,12.4,1035,'2026-11-30 18:00:00','11100000');
-INSERT INTO log_deviceeventlog(logTime,assetCode,deviceTime,latitude,longitude,speedKPH,heading,batteryLevel,mileAge,displayName,lastUpdatedAt,rawInputs) VALUES('2026-12-01 08:15:00','TRK101','2026-12-01 08:15:00',30.7329,76.7794,42,0,12.4,1035,'','2026-11-30 18:00:00','11100000');
+INSERT INTO db_accountasset(assetName,assetCode,status) VALUES('Truck 101','1011','ACTIVE');
+INSERT INTO accountdevice(assetCode,pollTime,minTimeToStoppage,minTimeToUnreachable,status,assetName) VALUES('1011',10,300,1800,'Active','Truck 101');
+INSERT INTO db_currentlog(assetCode,deviceTime,updatelogTime,assetName) VALUES('1011','2026-12-01 08:15:00','2026-11-30 18:00:00','Truck 101');
+INSERT INTO db_olddatalog(assetCode,deviceTime,startTime,endTime,assetName) VALUES('1011','1000-01-01 00:00:00','2026-11-30','2026-11-30','Truck 101');
+INSERT INTO log_devicecurrenteventlog(logTime,assetCode,deviceTime,latitude,longitude,speedKPH,heading,batteryLevel,mileAge,lastUpdatedAt,rawInputs) VALUES('2026-12-01 08:15:00','1011','2026-12-01 08:15:00',30.7329,76.7794,42,0,12.4,1035,'2026-11-30 18:00:00','11100000');
+INSERT INTO log_deviceeventlog(logTime,assetCode,deviceTime,latitude,longitude,speedKPH,heading,batteryLevel,mileAge,displayName,lastUpdatedAt,rawInputs) VALUES('2026-12-01 08:15:00','1011','2026-12-01 08:15:00',30.7329,76.7794,42,0,12.4,1035,'','2026-11-30 18:00:00','11100000');
 
-INSERT INTO db_accountasset(assetName,assetCode,status) VALUES('Van 202','VAN202','ACTIVE');
-INSERT INTO accountdevice(assetCode,pollTime,minTimeToStoppage,minTimeToUnreachable,status,assetName) VALUES('VAN202',10,300,1800,'Active','Van 202');
-INSERT INTO db_currentlog(assetCode,deviceTime,updatelogTime,assetName) VALUES('VAN202','2026-12-01 08:15:00','2026-11-30 18:00:00','Van 202');
-INSERT INTO db_olddatalog(assetCode,deviceTime,startTime,endTime,assetName) VALUES('VAN202','1000-01-01 00:00:00','2026-11-30','2026-11-30','Van 202');
-INSERT INTO log_devicecurrenteventlog(logTime,assetCode,deviceTime,latitude,longitude,speedKPH,heading,batteryLevel,mileAge,lastUpdatedAt,rawInputs) VALUES('2026-12-01 08:15:00','VAN202','2026-12-01 08:15:00',30.7146,76.7279,42,0,12.4,1035,'2026-11-30 18:00:00','11100000');
-INSERT INTO log_deviceeventlog(logTime,assetCode,deviceTime,latitude,longitude,speedKPH,heading,batteryLevel,mileAge,displayName,lastUpdatedAt,rawInputs) VALUES('2026-12-01 08:15:00','VAN202','2026-12-01 08:15:00',30.7146,76.7279,42,0,12.4,1035,'','2026-11-30 18:00:00','11100000');
+INSERT INTO db_accountasset(assetName,assetCode,status) VALUES('Van 202','2022','ACTIVE');
+INSERT INTO accountdevice(assetCode,pollTime,minTimeToStoppage,minTimeToUnreachable,status,assetName) VALUES('2022',10,300,1800,'Active','Van 202');
+INSERT INTO db_currentlog(assetCode,deviceTime,updatelogTime,assetName) VALUES('2022','2026-12-01 08:15:00','2026-11-30 18:00:00','Van 202');
+INSERT INTO db_olddatalog(assetCode,deviceTime,startTime,endTime,assetName) VALUES('2022','1000-01-01 00:00:00','2026-11-30','2026-11-30','Van 202');
+INSERT INTO log_devicecurrenteventlog(logTime,assetCode,deviceTime,latitude,longitude,speedKPH,heading,batteryLevel,mileAge,lastUpdatedAt,rawInputs) VALUES('2026-12-01 08:15:00','2022','2026-12-01 08:15:00',30.7146,76.7279,42,0,12.4,1035,'2026-11-30 18:00:00','11100000');
+INSERT INTO log_deviceeventlog(logTime,assetCode,deviceTime,latitude,longitude,speedKPH,heading,batteryLevel,mileAge,displayName,lastUpdatedAt,rawInputs) VALUES('2026-12-01 08:15:00','2022','2026-12-01 08:15:00',30.7146,76.7279,42,0,12.4,1035,'','2026-11-30 18:00:00','11100000');

@@ -47,18 +47,18 @@ namespace syvonix.Tests
             DateTime today = Suite.Today;
             ArchiveFrom(today.AddDays(-3));
             using (TrackingService service = new TrackingService(Suite.Account("DEMO-KEY-0001",
-                Suite.Asset("TRK101", "Truck 101", today.AddDays(-2).AddHours(8), today.AddDays(-2).AddHours(17), today.AddDays(-1).AddHours(9), today.AddHours(7)),
-                Suite.Asset("VAN202", "Van 202", today.AddDays(-1).AddHours(10), today.AddDays(-1).AddHours(11), today.AddHours(8)))))
+                Suite.Asset("1011", "Truck 101", today.AddDays(-2).AddHours(8), today.AddDays(-2).AddHours(17), today.AddDays(-1).AddHours(9), today.AddHours(7)),
+                Suite.Asset("2022", "Van 202", today.AddDays(-1).AddHours(10), today.AddDays(-1).AddHours(11), today.AddHours(8)))))
             using (Worker worker = new Worker("002_connection", "fenriTra", service, display))
             {
                 Suite.WaitFor(() => Reached(today), "db_olddatalog to reach yesterday's table");
 
                 DataTable first = Archived(today.AddDays(-1));
-                Assert.Equal(new[] { "TRK101", "TRK101" }, first.Rows.Cast<DataRow>().Select(r => (string)r["assetCode"]));
+                Assert.Equal(new[] { "1011", "1011" }, first.Rows.Cast<DataRow>().Select(r => (string)r["assetCode"]));
                 Assert.Equal(new[] { today.AddDays(-2).AddHours(8), today.AddDays(-2).AddHours(17) }, first.Rows.Cast<DataRow>().Select(r => (DateTime)r["deviceTime"]));
                 Assert.Equal("Truck 101", first.Rows[0]["assetName"]);
                 DataTable second = Archived(today);
-                Assert.Equal(new[] { "TRK101", "VAN202", "VAN202" }, second.Rows.Cast<DataRow>().Select(r => (string)r["assetCode"]));
+                Assert.Equal(new[] { "1011", "2022", "2022" }, second.Rows.Cast<DataRow>().Select(r => (string)r["assetCode"]));
                 Assert.All(second.Rows.Cast<DataRow>(), r => Assert.Equal(today.AddDays(-1), ((DateTime)r["deviceTime"]).Date));
                 Assert.DoesNotContain(Table(today.AddDays(1)), Suite.Column("SHOW TABLES;"));
                 Assert.DoesNotContain(Table(today.AddDays(-2)), Suite.Column("SHOW TABLES;"));
@@ -72,22 +72,22 @@ namespace syvonix.Tests
             DateTime today = Suite.Today;
             ArchiveFrom(today.AddDays(-2));
             using (TrackingService service = new TrackingService(Suite.Account("DEMO-KEY-0001",
-                Suite.Asset("TRK101", "Truck 101", today.AddDays(-5).AddHours(8), today.AddHours(7)),
-                Suite.Asset("VAN202", "Van 202"))))
+                Suite.Asset("1011", "Truck 101", today.AddDays(-5).AddHours(8), today.AddHours(7)),
+                Suite.Asset("2022", "Van 202"))))
             using (Worker worker = new Worker("002_connection", "fenriTra", service, display))
             {
                 Suite.WaitFor(() => Reached(today), "db_olddatalog to pass the days without data");
                 Assert.DoesNotContain(Suite.Column("SHOW TABLES;"), t => t.StartsWith("pelbetia_archived"));
             }
 
-            // TRK101 was stopped while it inserted yesterday's readings into today's table.
+            // Asset 1011 was stopped while it inserted yesterday's readings into today's table.
             DateTime yesterday = today.AddDays(-1);
-            Suite.Execute("DELETE FROM db_olddatalog WHERE assetCode<>@p0;", "TRK101");
+            Suite.Execute("DELETE FROM db_olddatalog WHERE assetCode<>@p0;", "1011");
             Suite.Execute("UPDATE db_olddatalog SET startTime=@p0, endTime=@p1;", today.ToString(), InProgress);
             Suite.Execute("CREATE TABLE " + Table(today) + " (logID int NOT NULL AUTO_INCREMENT, logTime datetime NOT NULL, assetCode varchar(45), deviceTime datetime NOT NULL, latitude double, latitudePole char(1) DEFAULT 'N', longitude double, longitudePole char(1) DEFAULT 'E', speedKPH double, heading double, batteryLevel double, mileAge double NOT NULL DEFAULT '0', assetName varchar(32), displayName varchar(32), rawInputs varchar(45), PRIMARY KEY (logID));");
-            Suite.Execute("INSERT INTO " + Table(today) + "(logTime, assetCode, deviceTime, assetName) VALUES(@p0, @p1, @p0, @p2);", yesterday.AddHours(8), "TRK101", "Truck 101");
+            Suite.Execute("INSERT INTO " + Table(today) + "(logTime, assetCode, deviceTime, assetName) VALUES(@p0, @p1, @p0, @p2);", yesterday.AddHours(8), "1011", "Truck 101");
             using (TrackingService service = new TrackingService(Suite.Account("DEMO-KEY-0001",
-                Suite.Asset("TRK101", "Truck 101", yesterday.AddHours(8), yesterday.AddHours(18), today.AddHours(7)))))
+                Suite.Asset("1011", "Truck 101", yesterday.AddHours(8), yesterday.AddHours(18), today.AddHours(7)))))
             using (Worker worker = new Worker("002_connection", "fenriTra", service, display))
             {
                 Suite.WaitFor(() => Reached(today), "the redone day");

@@ -24,20 +24,20 @@ namespace syvonix.Tests
             Suite.FreshDatabase();
             DateTime fresh = Suite.Today.AddHours(9).AddMinutes(30);
             using (TrackingService service = new TrackingService(Suite.Account("DEMO-KEY-0001",
-                Suite.Asset("TRK101", "Truck 101 renamed", Stored.AddHours(-2), Stored),
-                Suite.Asset("VAN202", "Van 202", Stored, fresh))))
+                Suite.Asset("1011", "Truck 101 renamed", Stored.AddHours(-2), Stored),
+                Suite.Asset("2022", "Van 202", Stored, fresh))))
             using (Worker worker = new Worker("001_connection", "pelviNix", service, display))
             {
-                Suite.WaitFor(() => Suite.Query("SELECT * FROM log_deviceeventlog WHERE assetCode=@p0;", "VAN202").Rows.Count == 2, "the new reading");
+                Suite.WaitFor(() => Suite.Query("SELECT * FROM log_deviceeventlog WHERE assetCode=@p0;", "2022").Rows.Count == 2, "the new reading");
 
-                Assert.Equal(new[] { Stored, fresh }, Suite.Query("SELECT deviceTime FROM log_deviceeventlog WHERE assetCode=@p0 ORDER BY logID;", "VAN202")
+                Assert.Equal(new[] { Stored, fresh }, Suite.Query("SELECT deviceTime FROM log_deviceeventlog WHERE assetCode=@p0 ORDER BY logID;", "2022")
                     .Rows.Cast<System.Data.DataRow>().Select(r => (DateTime)r[0]));
-                Assert.Single(Suite.Column("SELECT logID FROM log_deviceeventlog WHERE assetCode=@p0;", "TRK101"));
-                Assert.Equal(fresh, (DateTime)Suite.Query("SELECT deviceTime FROM log_devicecurrenteventlog WHERE assetCode=@p0;", "VAN202").Rows[0][0]);
-                Assert.Equal(fresh, Convert.ToDateTime(Suite.Column("SELECT deviceTime FROM db_currentlog WHERE assetCode=@p0;", "VAN202").Single()));
+                Assert.Single(Suite.Column("SELECT logID FROM log_deviceeventlog WHERE assetCode=@p0;", "1011"));
+                Assert.Equal(fresh, (DateTime)Suite.Query("SELECT deviceTime FROM log_devicecurrenteventlog WHERE assetCode=@p0;", "2022").Rows[0][0]);
+                Assert.Equal(fresh, Convert.ToDateTime(Suite.Column("SELECT deviceTime FROM db_currentlog WHERE assetCode=@p0;", "2022").Single()));
                 // The service's name for an asset is copied to each table that holds it.
                 foreach (string table in new[] { "db_accountasset", "accountdevice", "db_currentlog", "db_olddatalog" })
-                    Assert.Equal("Truck 101 renamed", Suite.Column("SELECT assetName FROM " + table + " WHERE assetCode=@p0;", "TRK101").Single());
+                    Assert.Equal("Truck 101 renamed", Suite.Column("SELECT assetName FROM " + table + " WHERE assetCode=@p0;", "1011").Single());
                 Assert.Equal(2, worker.Log.Count(line => line == "success3"));
             }
         }
@@ -47,7 +47,7 @@ namespace syvonix.Tests
         {
             Suite.FreshDatabase();
             string before = Suite.Snapshot();
-            using (TrackingService service = new TrackingService(Suite.Account("ANOTHER-KEY", Suite.Asset("TRK101", "Truck 101", Suite.Today))))
+            using (TrackingService service = new TrackingService(Suite.Account("ANOTHER-KEY", Suite.Asset("1011", "Truck 101", Suite.Today))))
             using (Worker worker = new Worker("001_connection", "pelviNix", service, display))
             {
                 Suite.WaitFor(() => service.Answered.Contains("validatehost 1003"), "the refused key");
@@ -58,7 +58,7 @@ namespace syvonix.Tests
 
             Suite.Execute("UPDATE db_profileaccount SET status=@p0;", "INACTIVE");
             before = Suite.Snapshot();
-            using (TrackingService service = new TrackingService(Suite.Account("DEMO-KEY-0001", Suite.Asset("TRK101", "Truck 101", Suite.Today))))
+            using (TrackingService service = new TrackingService(Suite.Account("DEMO-KEY-0001", Suite.Asset("1011", "Truck 101", Suite.Today))))
             using (Worker worker = new Worker("001_connection", "pelviNix", service, display))
             {
                 Suite.WaitFor(() => worker.Log.Contains("success"), "the worker to read the profile");

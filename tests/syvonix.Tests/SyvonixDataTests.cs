@@ -39,7 +39,7 @@ namespace syvonix.Tests
                 Suite.Execute("DELETE FROM " + table + ";");
             DateTime reading = Suite.Today.AddHours(6);
             using (TrackingService service = new TrackingService(Suite.Account("DEMO-KEY-0001",
-                Suite.Asset("TRK101", "Truck 101", reading.AddHours(-1), reading), Suite.Asset("VAN202", "Van 202", reading))))
+                Suite.Asset("1011", "Truck 101", reading.AddHours(-1), reading), Suite.Asset("2022", "Van 202", reading))))
             {
                 globalClass.apiUrl = service.Url;
                 globalClass.userName = "demo";
@@ -76,10 +76,10 @@ namespace syvonix.Tests
             Assert.Equal("DEMO-KEY-0001", profile["apiKey"]);
             Assert.Equal("DEMO-PC", profile["host_Name"]);
             DataTable devices = module.selectDeviceList();
-            Assert.Equal(new[] { "TRK101", "VAN202" }, Codes(devices));
+            Assert.Equal(new[] { "1011", "2022" }, Codes(devices));
             Assert.All(devices.Rows.Cast<DataRow>(), r => Assert.Equal(reading, (DateTime)r["deviceTime"]));
             Assert.Equal(new[] { "1", "1" }, Suite.Column("SELECT count(*) FROM log_deviceeventlog GROUP BY assetCode;"));
-            Assert.Equal(reading.ToString("yyyy-MM-dd HH:mm:ss"), Suite.Column("SELECT deviceTime FROM db_currentlog WHERE assetCode=@p0;", "TRK101").Single());
+            Assert.Equal(reading.ToString("yyyy-MM-dd HH:mm:ss"), Suite.Column("SELECT deviceTime FROM db_currentlog WHERE assetCode=@p0;", "1011").Single());
         }
 
         [Fact]
@@ -102,17 +102,17 @@ namespace syvonix.Tests
         {
             Suite.Execute("INSERT INTO db_accountasset(assetName,assetCode,status) VALUES(@p0,@p1,@p2),(@p3,@p4,@p5);", "Bus 303", "BUS303", "ACTIVE", "Car 404", "CAR404", "INACTIVE");
             Suite.Execute("INSERT INTO log_devicecurrenteventlog(logTime,assetCode,deviceTime,latitude,longitude,speedKPH,heading,batteryLevel,mileAge,lastUpdatedAt,rawInputs) VALUES(@p0,@p1,@p0,@p2,@p2,@p2,@p2,@p2,@p2,@p0,@p3);", Suite.Today, "CAR404", 1.5, "10000000");
-            Suite.Execute("UPDATE log_devicecurrenteventlog SET deviceTime=@p0 WHERE assetCode=@p1;", DateTime.Now.AddMinutes(-10), "TRK101");
+            Suite.Execute("UPDATE log_devicecurrenteventlog SET deviceTime=@p0 WHERE assetCode=@p1;", DateTime.Now.AddMinutes(-10), "1011");
 
             // Every asset that has a current reading, whatever its status; BUS303 has none.
             DataTable devices = module.selectDeviceList();
-            Assert.Equal(new[] { "CAR404", "TRK101", "VAN202" }, Codes(devices));
-            Assert.Equal("Van 202", devices.Rows.Cast<DataRow>().Single(r => (string)r["assetCode"] == "VAN202")["assetName"]);
+            Assert.Equal(new[] { "1011", "2022", "CAR404" }, Codes(devices));
+            Assert.Equal("Van 202", devices.Rows.Cast<DataRow>().Single(r => (string)r["assetCode"] == "2022")["assetName"]);
 
             // Current status takes the active ones only, with the seconds since their last reading.
             DataTable status = module.selectGetCurrentStatus(2);
-            Assert.Equal(new[] { "TRK101", "VAN202" }, Codes(status));
-            double seconds = Convert.ToDouble(status.Rows.Cast<DataRow>().Single(r => (string)r["assetCode"] == "TRK101")["lastActivitySeconds"]);
+            Assert.Equal(new[] { "1011", "2022" }, Codes(status));
+            double seconds = Convert.ToDouble(status.Rows.Cast<DataRow>().Single(r => (string)r["assetCode"] == "1011")["lastActivitySeconds"]);
             Assert.InRange(seconds, 590, 660);
         }
 
@@ -120,12 +120,12 @@ namespace syvonix.Tests
         public void Stoppage_report_returns_the_window_in_time_order_with_the_stoppage_time()
         {
             DateTime day = Suite.Today.AddDays(-1);
-            Event("TRK101", day.AddHours(10));
-            Event("TRK101", day.AddHours(9));
-            Event("TRK101", day.AddHours(12));
-            Event("VAN202", day.AddHours(9.5));
+            Event("1011", day.AddHours(10));
+            Event("1011", day.AddHours(9));
+            Event("1011", day.AddHours(12));
+            Event("2022", day.AddHours(9.5));
 
-            DataTable report = module.GetStoppageReport("TRK101", day.ToString("yyyy-MM-dd") + " 08:00:00", day.ToString("yyyy-MM-dd") + " 11:00:00");
+            DataTable report = module.GetStoppageReport("1011", day.ToString("yyyy-MM-dd") + " 08:00:00", day.ToString("yyyy-MM-dd") + " 11:00:00");
             Assert.Equal(new[] { day.AddHours(9), day.AddHours(10) }, report.Rows.Cast<DataRow>().Select(r => (DateTime)r["deviceTime"]));
             Assert.All(report.Rows.Cast<DataRow>(), r => Assert.Equal(300, Convert.ToInt32(r["minTimeToStoppage"])));
             Assert.Equal("Truck 101", report.Rows[0]["assetName"]);
@@ -135,26 +135,26 @@ namespace syvonix.Tests
         public void Battery_AC_and_ignition_reports_each_read_their_own_input_flag()
         {
             DateTime day = Suite.Today.AddDays(-1);
-            Event("TRK101", day.AddHours(8), "1xx00000");
-            Event("TRK101", day.AddHours(9), "x0x00000");
-            Event("TRK101", day.AddHours(10), "xx100000");
-            Event("TRK101", day.AddHours(11), "10100000");
-            Event("TRK101", day.AddHours(12), "xxx00000");
-            Event("TRK101", day.AddDays(-1).AddHours(8), "11100000");
-            Event("VAN202", day.AddHours(8), "11100000");
+            Event("1011", day.AddHours(8), "1xx00000");
+            Event("1011", day.AddHours(9), "x0x00000");
+            Event("1011", day.AddHours(10), "xx100000");
+            Event("1011", day.AddHours(11), "10100000");
+            Event("1011", day.AddHours(12), "xxx00000");
+            Event("1011", day.AddDays(-1).AddHours(8), "11100000");
+            Event("2022", day.AddHours(8), "11100000");
             string date = day.ToString("yyyy-MM-dd");
 
             Func<DataTable, double[]> hours = t => t.Rows.Cast<DataRow>().Select(r => ((DateTime)r["deviceTime"] - day).TotalHours).OrderBy(h => h).ToArray();
-            Assert.Equal(new[] { 8.0, 11.0 }, hours(module.GetBatteryReportbyDate("TRK101", date)));
-            Assert.Equal(new[] { 9.0, 11.0 }, hours(module.GetACReportbyDate("TRK101", date)));
-            Assert.Equal(new[] { 10.0, 11.0 }, hours(module.GetIgnReportbyDate("TRK101", date)));
+            Assert.Equal(new[] { 8.0, 11.0 }, hours(module.GetBatteryReportbyDate("1011", date)));
+            Assert.Equal(new[] { 9.0, 11.0 }, hours(module.GetACReportbyDate("1011", date)));
+            Assert.Equal(new[] { 10.0, 11.0 }, hours(module.GetIgnReportbyDate("1011", date)));
         }
 
         [Fact]
         public void Assets_lists_the_active_assets_only()
         {
             Suite.Execute("INSERT INTO db_accountasset(assetName,assetCode,status) VALUES(@p0,@p1,@p2);", "Car 404", "CAR404", "INACTIVE");
-            Assert.Equal(new[] { "TRK101", "VAN202" }, Codes(module.selectAsset(0)));
+            Assert.Equal(new[] { "1011", "2022" }, Codes(module.selectAsset(0)));
         }
     }
 }
