@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace syvonix.Tests
@@ -23,12 +24,20 @@ namespace syvonix.Tests
         {
             Suite.FreshDatabase();
             DateTime fresh = Suite.Today.AddHours(9).AddMinutes(30);
-            using (TrackingService service = new TrackingService(Suite.Account("DEMO-KEY-0001",
+            // A password with form characters; a stored asset the service does not answer for
+            // (4044), then a new one with no event-log row yet (3033); a second device named like 1011.
+            Suite.Execute("UPDATE db_profileaccount SET password=@p0;", "demo&1+2=3");
+            Suite.Execute("INSERT INTO db_accountasset(assetName,assetCode,status) VALUES(@p0,@p1,@p2),(@p3,@p4,@p2);", "Car 404", "4044", "ACTIVE", "Bus 303", "3033");
+            Suite.Execute("INSERT INTO accountdevice(assetCode,pollTime,minTimeToStoppage,minTimeToUnreachable,status,assetName) VALUES(@p0,10,300,1800,@p1,@p2);", "5055", "Active", "Truck 101 renamed");
+            JObject account = Suite.Account("DEMO-KEY-0001",
                 Suite.Asset("1011", "Truck 101 renamed", Stored.AddHours(-2), Stored),
-                Suite.Asset("2022", "Van 202", Stored, fresh))))
-            using (Worker worker = new Worker("001_connection", "pelviNix", service, display))
+                Suite.Asset("2022", "Van 202", Stored, fresh),
+                Suite.Asset("3033", "Bus 303", fresh));
+            account["accounts"][0]["passCode"] = "demo&1+2=3";
+            using (TrackingService service = new TrackingService(account))
+            using (Worker worker = new Worker("001_connection", "pelviNix", service, display, "de_DE.UTF-8"))
             {
-                Suite.WaitFor(() => Suite.Query("SELECT * FROM log_deviceeventlog WHERE assetCode=@p0;", "2022").Rows.Count == 2, "the new reading");
+                Suite.WaitFor(() => Suite.Query("SELECT * FROM log_deviceeventlog WHERE assetCode=@p0;", "3033").Rows.Count == 1, "the new asset's reading");
 
                 Assert.Equal(new[] { Stored, fresh }, Suite.Query("SELECT deviceTime FROM log_deviceeventlog WHERE assetCode=@p0 ORDER BY logID;", "2022")
                     .Rows.Cast<System.Data.DataRow>().Select(r => (DateTime)r[0]));
@@ -38,7 +47,10 @@ namespace syvonix.Tests
                 // The service's name for an asset is copied to each table that holds it.
                 foreach (string table in new[] { "db_accountasset", "accountdevice", "db_currentlog", "db_olddatalog" })
                     Assert.Equal("Truck 101 renamed", Suite.Column("SELECT assetName FROM " + table + " WHERE assetCode=@p0;", "1011").Single());
-                Assert.Equal(2, worker.Log.Count(line => line == "success3"));
+                // Read as the service writes them, whatever the machine's culture.
+                Assert.Equal(30.72, (double)Suite.Query("SELECT latitude FROM log_deviceeventlog WHERE assetCode=@p0 ORDER BY logID DESC LIMIT 1;", "2022").Rows[0][0]);
+                Assert.Equal("Truck 101 renamed", Suite.Column("SELECT assetName FROM accountdevice WHERE assetCode=@p0;", "5055").Single());
+                Assert.Equal(3, worker.Log.Count(line => line == "success3"));
             }
         }
 

@@ -82,11 +82,8 @@ namespace connection
                 cmd.CommandType = CommandType.Text;
                 cmd.CommandText = spName;
                 cmd.Connection = con;
-                System.Data.SqlClient.SqlParameter param = new System.Data.SqlClient.SqlParameter("@returnIntValue", SqlDbType.Int);
-                param.Direction = ParameterDirection.ReturnValue;
-                cmd.Parameters.Add((object)param);
-                cmd.ExecuteNonQuery();
-                returnDBIntValue = Convert.ToInt32(cmd.Parameters["@returnIntValue"].Value);
+                // A text command has no return value, so the first cell of the result is the integer.
+                returnDBIntValue = Convert.ToInt32(cmd.ExecuteScalar());
                 cmd.Dispose();
                 return returnDBIntValue;
             }
@@ -94,8 +91,8 @@ namespace connection
                 return returnDBIntValue;
         }
         /// <summary>
-        /// ExecuteReader runs the statement and the result is never read, so true only means the
-        /// statement was sent without throwing. It does not mean any rows matched.
+        /// The statement is run and its reader closed at once, so true only means the statement
+        /// was sent without throwing. It does not mean any rows matched.
         /// </summary>
         public bool getDBBool(string spName, MySqlCommand cmd)
         {
@@ -106,7 +103,7 @@ namespace connection
                 cmd.CommandType = CommandType.Text;
                 cmd.Connection = con;
                 cmd.CommandText = spName;
-                cmd.ExecuteReader();
+                cmd.ExecuteReader().Close();
                 cmd.Dispose();
                 return true;
             }

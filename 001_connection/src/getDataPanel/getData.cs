@@ -33,9 +33,9 @@ namespace getDataPanel
             // Drops the separator after the last code, e.g. "A1,A2," becomes "A1,A2".
             findStrinForDevice = findStrinForDevice.TrimEnd(',');
             System.Text.ASCIIEncoding asci1 = new System.Text.ASCIIEncoding();
-            // Values are concatenated without URL encoding, so an '&' or '=' inside a credential
-            // or asset code would split the form field.
-            string postData1 = "userName=" + syvonix.globalClass.userName + "&passCode=" + syvonix.globalClass.password1 + "&apiKey=" + syvonix.globalClass.apiKey + "&assetCode=" + findStrinForDevice + "&action=getlivedata";
+            // Each value is percent-encoded, so an '&' or '=' inside a credential or asset code
+            // stays inside its form field.
+            string postData1 = "userName=" + Uri.EscapeDataString(syvonix.globalClass.userName) + "&passCode=" + Uri.EscapeDataString(syvonix.globalClass.password1) + "&apiKey=" + Uri.EscapeDataString(syvonix.globalClass.apiKey) + "&assetCode=" + Uri.EscapeDataString(findStrinForDevice) + "&action=getlivedata";
             // ASCII encoding turns any non-ASCII character into '?', and ContentLength must match
             // this byte count exactly.
             byte[] postBytes1 = asci1.GetBytes(postData1);
@@ -63,7 +63,7 @@ namespace getDataPanel
         public static string check_valid_key()
         {
             System.Text.ASCIIEncoding asci = new System.Text.ASCIIEncoding();
-            string postData = "hostName=" + syvonix.globalClass.hostName + "&userName=" + syvonix.globalClass.userName + "&passCode=" + syvonix.globalClass.password1 + "&apiKey=" + syvonix.globalClass.apiKey + "&action=validatehost";
+            string postData = "hostName=" + Uri.EscapeDataString(syvonix.globalClass.hostName) + "&userName=" + Uri.EscapeDataString(syvonix.globalClass.userName) + "&passCode=" + Uri.EscapeDataString(syvonix.globalClass.password1) + "&apiKey=" + Uri.EscapeDataString(syvonix.globalClass.apiKey) + "&action=validatehost";
             byte[] postBytes = asci.GetBytes(postData);
             WebRequest registerRequest = WebRequest.Create(syvonix.globalClass.apiUrl);
             registerRequest.Method = "POST";
@@ -89,7 +89,7 @@ namespace getDataPanel
         public static string Get_All_asset()
         {
             System.Text.ASCIIEncoding asci = new System.Text.ASCIIEncoding();
-            string postData = "userName=" + syvonix.globalClass.userName + "&passCode=" + syvonix.globalClass.password1 + "&apiKey=" + syvonix.globalClass.apiKey + "&action=getallasset";
+            string postData = "userName=" + Uri.EscapeDataString(syvonix.globalClass.userName) + "&passCode=" + Uri.EscapeDataString(syvonix.globalClass.password1) + "&apiKey=" + Uri.EscapeDataString(syvonix.globalClass.apiKey) + "&action=getallasset";
             byte[] postBytes = asci.GetBytes(postData);
             WebRequest registerRequest = WebRequest.Create(syvonix.globalClass.apiUrl);
             registerRequest.Method = "POST";

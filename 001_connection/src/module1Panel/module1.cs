@@ -30,7 +30,7 @@ namespace module1Panel
             }
             catch
             {
-                return dt;
+                return new DataTable();
             }
             finally
             {
@@ -52,9 +52,8 @@ namespace module1Panel
                 cmd.Parameters.Add("@minTimeToUnreachable", MySqlDbType.Int32).Value = minTimeToUnreachable;
                 cmd.Parameters.Add("@minTimeToStoppage", MySqlDbType.Int32).Value = minTimeToStoppage;
                 cmd.Parameters.Add("@assetName", MySqlDbType.VarChar, 100).Value = assetName;
-                // Matching on code OR name means one call can update several rows, and can set a
-                // second row to the same code and name.
-                flag = con.getDBBool("update  accountdevice set assetCode=@assetCode,pollTime=@pollTime,minTimeToStoppage=@minTimeToStoppage,minTimeToUnreachable=@minTimeToUnreachable,assetName=@assetName where assetCode=@assetCode or assetName=@assetName;", cmd);
+                // Matched on the code alone, so a second device that shares the name keeps its own row.
+                flag = con.getDBBool("update  accountdevice set assetCode=@assetCode,pollTime=@pollTime,minTimeToStoppage=@minTimeToStoppage,minTimeToUnreachable=@minTimeToUnreachable,assetName=@assetName where assetCode=@assetCode;", cmd);
                 return flag;
             }
             catch (Exception e)
@@ -68,8 +67,7 @@ namespace module1Panel
         }
 
         /// <summary>
-        /// Returns null if the very first query fails; Get_Devicecurrenteventlog reads Rows.Count
-        /// on this result without a null check.
+        /// Returns an empty table when the query fails.
         /// </summary>
         public static DataTable SelectAllAssets()
         {
@@ -81,7 +79,7 @@ namespace module1Panel
             }
             catch
             {
-                return dt;
+                return new DataTable();
             }
             finally
             {
@@ -97,10 +95,8 @@ namespace module1Panel
                 cmd = new MySqlCommand();
                 cmd.Parameters.Add("@assetName", MySqlDbType.VarChar, 100).Value = assetName;
                 cmd.Parameters.Add("@assetCode", MySqlDbType.VarChar, 100).Value = assetCode;
-                // Because the row is found by the same values it is set to, a changed code is only
-                // written when the name still matches, and a changed name only when the code still
-                // matches.
-                flag = con.getDBBool("update db_accountasset set assetName=@assetName,assetCode=@assetCode where assetCode=@assetCode or assetName=@assetName;", cmd);
+                // The row is found by its code, so only its name can change.
+                flag = con.getDBBool("update db_accountasset set assetName=@assetName,assetCode=@assetCode where assetCode=@assetCode;", cmd);
                 return flag;
             }
             catch (Exception e)
@@ -125,7 +121,7 @@ namespace module1Panel
                 cmd.Parameters.Add("@assetName", MySqlDbType.VarChar, 100).Value = assetName;
                 // deviceTime and updatelogTime are bound as text, unlike the DateTime columns in
                 // the event log, so the caller's string format is stored as given.
-                flag = con.getDBBool("update db_currentlog set assetCode=@assetCode, deviceTime=@deviceTime,updatelogTime=@updatelogTime,assetName=@assetName where assetCode=@assetCode or assetName=@assetName;", cmd);
+                flag = con.getDBBool("update db_currentlog set assetCode=@assetCode, deviceTime=@deviceTime,updatelogTime=@updatelogTime,assetName=@assetName where assetCode=@assetCode;", cmd);
                 return flag;
             }
             catch (Exception e)
@@ -216,7 +212,7 @@ namespace module1Panel
             }
             catch
             {
-                return dt;
+                return new DataTable();
             }
             finally
             {
@@ -232,9 +228,8 @@ namespace module1Panel
                 cmd = new MySqlCommand();
                 cmd.Parameters.Add("@assetCode", MySqlDbType.VarChar, 100).Value = assetCode;
                 cmd.Parameters.Add("@assetName", MySqlDbType.VarChar, 100).Value = assetName;
-                // Uses the same code-OR-name match as updateAsset, so a code and a name can only
-                // change together when one of them already matches.
-                flag = con.getDBBool("update db_olddatalog set assetCode=@assetCode, assetName=@assetName where assetCode=@assetCode or assetName=@assetName;", cmd);
+                // Uses the same code match as updateAsset, so only the name can change.
+                flag = con.getDBBool("update db_olddatalog set assetCode=@assetCode, assetName=@assetName where assetCode=@assetCode;", cmd);
                 return flag;
             }
             catch (Exception e)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
@@ -59,7 +60,7 @@ namespace pelviNix
         syvonix.globalClass.password1 = dataTable.Rows[0]["password"].ToString();
         syvonix.globalClass.hostName = dataTable.Rows[0]["host_Name"].ToString();
         // Throws FormatException if profileID is not an integer string; this sits outside the try,
-        // so the error is not logged.
+        // so the error is logged when the worker completes.
         syvonix.globalClass.userID = Convert.ToInt32(dataTable.Rows[0]["profileID"].ToString());
         try
         {
@@ -102,12 +103,13 @@ namespace pelviNix
                 {
                   assetCode = dataTable1.Rows[index]["assetCode"].ToString();
                   assetName = dataTable1.Rows[index]["assetName"].ToString();
-                  // Rows[0] assumes every stored asset already has at least one event-log row; an
-                  // empty result throws and aborts the run.
-                  string str1 = module1Panel.module1.Selectdeviceeventlog(assetCode).Rows[0]["deviceTime"].ToString();
-                  // Throws if the response has no array keyed by this asset code; the outer catch
-                  // then ends the whole run, skipping remaining assets.
+                  // An asset with no event-log row yet has no stored time, so each reading is new.
+                  DataTable lastEvent = module1Panel.module1.Selectdeviceeventlog(assetCode);
+                  string str1 = lastEvent.Rows.Count > 0 ? lastEvent.Rows[0]["deviceTime"].ToString() : "";
+                  // An asset code the response has no array for is skipped.
                   JArray jarray = (JArray) jobject[assetCode];
+                  if (jarray == null)
+                    continue;
                   for (int index1 = 0; index1 < jarray.Count; ++index1)
                   {
                     JObject jobject1 = (JObject) jarray[index1];
@@ -116,12 +118,12 @@ namespace pelviNix
                     // Formatted with the machine's current culture so it compares against the
                     // stored time string produced the same way.
                     string str2 = Convert.ToDateTime((string) jobject1["deviceTime"]).ToString();
-                    if (module1Panel.module1.updatelog_devicecurrenteventlog(Convert.ToDateTime((string) jobject1["deviceTime"]), assetCode, Convert.ToDateTime((string) jobject1["deviceTime"]), Convert.ToDouble((string) jobject1["latitude"]), Convert.ToDouble((string) jobject1["longitude"]), Convert.ToDouble((string) jobject1["speedKPH"]), Convert.ToDouble((string) jobject1["heading"]), Convert.ToDouble((string) jobject1["batteryLevel"]), Convert.ToDouble((string) jobject1["mileAge"]), Convert.ToDateTime(DateTime.Now), (string) jobject1["rawInputs"]))
+                    if (module1Panel.module1.updatelog_devicecurrenteventlog(Convert.ToDateTime((string) jobject1["deviceTime"]), assetCode, Convert.ToDateTime((string) jobject1["deviceTime"]), Convert.ToDouble((string) jobject1["latitude"], CultureInfo.InvariantCulture), Convert.ToDouble((string) jobject1["longitude"], CultureInfo.InvariantCulture), Convert.ToDouble((string) jobject1["speedKPH"], CultureInfo.InvariantCulture), Convert.ToDouble((string) jobject1["heading"], CultureInfo.InvariantCulture), Convert.ToDouble((string) jobject1["batteryLevel"], CultureInfo.InvariantCulture), Convert.ToDouble((string) jobject1["mileAge"], CultureInfo.InvariantCulture), Convert.ToDateTime(DateTime.Now), (string) jobject1["rawInputs"]))
                       module1Panel.module1.update_currentlog(assetCode, Convert.ToString((string) jobject1["deviceTime"]), Convert.ToDateTime(DateTime.Now).ToString(), assetName);
                     // A reading is appended to the event log only when its time differs from the
                     // stored latest one, so re-fetching the same position adds no duplicate row.
                     if (str2 != str1)
-                      module1Panel.module1.insertlog_deviceeventlog(Convert.ToDateTime((string) jobject1["deviceTime"]), assetCode, Convert.ToDateTime((string) jobject1["deviceTime"]), Convert.ToDouble((string) jobject1["latitude"]), Convert.ToDouble((string) jobject1["longitude"]), Convert.ToDouble((string) jobject1["speedKPH"]), Convert.ToDouble((string) jobject1["heading"]), Convert.ToDouble((string) jobject1["batteryLevel"]), Convert.ToDouble((string) jobject1["mileAge"]), "", Convert.ToDateTime(DateTime.Now), (string) jobject1["rawInputs"]);
+                      module1Panel.module1.insertlog_deviceeventlog(Convert.ToDateTime((string) jobject1["deviceTime"]), assetCode, Convert.ToDateTime((string) jobject1["deviceTime"]), Convert.ToDouble((string) jobject1["latitude"], CultureInfo.InvariantCulture), Convert.ToDouble((string) jobject1["longitude"], CultureInfo.InvariantCulture), Convert.ToDouble((string) jobject1["speedKPH"], CultureInfo.InvariantCulture), Convert.ToDouble((string) jobject1["heading"], CultureInfo.InvariantCulture), Convert.ToDouble((string) jobject1["batteryLevel"], CultureInfo.InvariantCulture), Convert.ToDouble((string) jobject1["mileAge"], CultureInfo.InvariantCulture), "", Convert.ToDateTime(DateTime.Now), (string) jobject1["rawInputs"]);
                   }
                 }
               }
@@ -151,6 +153,8 @@ namespace pelviNix
 
     private static void bw_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
     {
+      if (e.Error != null)
+        Program.LogFileWrite(e.Error.Message);
     }
 
     private static void bw_ProgressChanged(object sender, ProgressChangedEventArgs e)
