@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace syvonix.Tests
@@ -46,9 +47,13 @@ namespace syvonix.Tests
             Suite.FreshDatabase();
             DateTime today = Suite.Today;
             ArchiveFrom(today.AddDays(-3));
-            using (TrackingService service = new TrackingService(Suite.Account("DEMO-KEY-0001",
+            // A password with form characters.
+            Suite.Execute("UPDATE db_profileaccount SET password=@p0;", "demo&1+2=3");
+            JObject account = Suite.Account("DEMO-KEY-0001",
                 Suite.Asset("1011", "Truck 101", today.AddDays(-2).AddHours(8), today.AddDays(-2).AddHours(17), today.AddDays(-1).AddHours(9), today.AddHours(7)),
-                Suite.Asset("2022", "Van 202", today.AddDays(-1).AddHours(10), today.AddDays(-1).AddHours(11), today.AddHours(8)))))
+                Suite.Asset("2022", "Van 202", today.AddDays(-1).AddHours(10), today.AddDays(-1).AddHours(11), today.AddHours(8)));
+            account["accounts"][0]["passCode"] = "demo&1+2=3";
+            using (TrackingService service = new TrackingService(account))
             using (Worker worker = new Worker("002_connection", "fenriTra", service, display))
             {
                 Suite.WaitFor(() => Reached(today), "db_olddatalog to reach yesterday's table");
@@ -80,10 +85,11 @@ namespace syvonix.Tests
                 Assert.DoesNotContain(Suite.Column("SHOW TABLES;"), t => t.StartsWith("pelbetia_archived"));
             }
 
-            // Asset 1011 was stopped while it inserted yesterday's readings into today's table.
+            // Asset 1011 was stopped while it inserted yesterday's readings into today's table;
+            // asset 2022, after it, is two days behind.
             DateTime yesterday = today.AddDays(-1);
-            Suite.Execute("DELETE FROM db_olddatalog WHERE assetCode<>@p0;", "1011");
-            Suite.Execute("UPDATE db_olddatalog SET startTime=@p0, endTime=@p1;", today.ToString(), InProgress);
+            Suite.Execute("UPDATE db_olddatalog SET startTime=@p0, endTime=@p1 WHERE assetCode=@p2;", today.ToString(), InProgress, "1011");
+            Suite.Execute("UPDATE db_olddatalog SET startTime=@p0, endTime=@p0 WHERE assetCode=@p1;", today.AddDays(-2).ToString("yyyy-MM-dd"), "2022");
             Suite.Execute("CREATE TABLE " + Table(today) + " (logID int NOT NULL AUTO_INCREMENT, logTime datetime NOT NULL, assetCode varchar(45), deviceTime datetime NOT NULL, latitude double, latitudePole char(1) DEFAULT 'N', longitude double, longitudePole char(1) DEFAULT 'E', speedKPH double, heading double, batteryLevel double, mileAge double NOT NULL DEFAULT '0', assetName varchar(32), displayName varchar(32), rawInputs varchar(45), PRIMARY KEY (logID));");
             Suite.Execute("INSERT INTO " + Table(today) + "(logTime, assetCode, deviceTime, assetName) VALUES(@p0, @p1, @p0, @p2);", yesterday.AddHours(8), "1011", "Truck 101");
             using (TrackingService service = new TrackingService(Suite.Account("DEMO-KEY-0001",

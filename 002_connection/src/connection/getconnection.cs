@@ -73,12 +73,8 @@ namespace connection
                 cmd.CommandType = CommandType.Text;
                 cmd.CommandText = spName;
                 cmd.Connection = con;
-                SqlParameter returnParameter = new SqlParameter("@returnIntValue", SqlDbType.Int);
-                returnParameter.Direction = ParameterDirection.ReturnValue;
-                cmd.Parameters.Add((object)returnParameter);
-                cmd.ExecuteNonQuery();
-                
-                returnDBIntValue = Convert.ToInt32(cmd.Parameters["@returnIntValue"].Value);
+                // A text command has no return value, so the first cell of the result is the integer.
+                returnDBIntValue = Convert.ToInt32(cmd.ExecuteScalar());
                 cmd.Dispose();
 
                 return returnDBIntValue;
@@ -97,7 +93,7 @@ namespace connection
                 cmd.CommandType = CommandType.Text;
                 cmd.Connection = con;
                 cmd.CommandText = (spName);
-                cmd.ExecuteReader();
+                cmd.ExecuteReader().Close();
                 cmd.Dispose();
                 return true;
             }
@@ -117,12 +113,13 @@ namespace connection
                     MySqlDataAdapter sda = new MySqlDataAdapter(cmd);
                     ds = new DataSet();
                     sda.Fill(ds);
-                    a = Convert.ToInt32(ds.Tables[0].Rows[0][0]);
+                    // An empty table, or a null first value, counts from zero.
+                    a = ds.Tables[0].Rows.Count == 0 || ds.Tables[0].Rows[0][0] == DBNull.Value ? 0 : Convert.ToInt32(ds.Tables[0].Rows[0][0]);
                     return (a + 1);
                 }
                 catch (Exception)
                 {
-                    return a;
+                    throw;
                 }
             }
             else

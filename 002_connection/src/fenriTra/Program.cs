@@ -11,6 +11,7 @@ using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using System.Net;
 using System.Data;
+using System.Globalization;
 using System.Data.SqlClient;
 
 using MySql.Data.MySqlClient;
@@ -231,7 +232,7 @@ namespace fenriTra
 
                                             ASCIIEncoding encoding = new ASCIIEncoding();
                                             // make the request
-                                            string postData12 = "userName=" + globalClass.userName + "&passCode=" + globalClass.password1 + "&apiKey=" + globalClass.apiKey + "&assetCode=" + assetCode + "&startdatetime=" + start + "&enddatetime=" + end + "&action=routeplayback";
+                                            string postData12 = "userName=" + Uri.EscapeDataString(globalClass.userName) + "&passCode=" + Uri.EscapeDataString(globalClass.password1) + "&apiKey=" + Uri.EscapeDataString(globalClass.apiKey) + "&assetCode=" + Uri.EscapeDataString(assetCode) + "&startdatetime=" + start + "&enddatetime=" + end + "&action=routeplayback";
 
                                             byte[] data = encoding.GetBytes(postData12);
 
@@ -288,12 +289,12 @@ namespace fenriTra
                                                     cmd2.Parameters.AddWithValue("@logTime", (string)ag["deviceTime"]);
                                                     cmd2.Parameters.AddWithValue("@assetCode", assetCode);
                                                     cmd2.Parameters.AddWithValue("@deviceTime", (string)ag["deviceTime"]);
-                                                    cmd2.Parameters.AddWithValue("@latitude", Convert.ToDouble((string)ag["latitude"]));
-                                                    cmd2.Parameters.AddWithValue("@longitude", Convert.ToDouble((string)ag["longitude"]));
-                                                    cmd2.Parameters.AddWithValue("@speedKPH", Convert.ToDouble((string)ag["speedKPH"]));
-                                                    cmd2.Parameters.AddWithValue("@heading", Convert.ToDouble((string)ag["heading"]));
-                                                    cmd2.Parameters.AddWithValue("@batteryLevel", Convert.ToDouble((string)ag["batteryLevel"]));
-                                                    cmd2.Parameters.AddWithValue("@mileAge", Convert.ToDouble((string)ag["mileAge"]));
+                                                    cmd2.Parameters.AddWithValue("@latitude", Convert.ToDouble((string)ag["latitude"], CultureInfo.InvariantCulture));
+                                                    cmd2.Parameters.AddWithValue("@longitude", Convert.ToDouble((string)ag["longitude"], CultureInfo.InvariantCulture));
+                                                    cmd2.Parameters.AddWithValue("@speedKPH", Convert.ToDouble((string)ag["speedKPH"], CultureInfo.InvariantCulture));
+                                                    cmd2.Parameters.AddWithValue("@heading", Convert.ToDouble((string)ag["heading"], CultureInfo.InvariantCulture));
+                                                    cmd2.Parameters.AddWithValue("@batteryLevel", Convert.ToDouble((string)ag["batteryLevel"], CultureInfo.InvariantCulture));
+                                                    cmd2.Parameters.AddWithValue("@mileAge", Convert.ToDouble((string)ag["mileAge"], CultureInfo.InvariantCulture));
                                                     cmd2.Parameters.AddWithValue("@assetName", (string)ag["assetName"]);
                                                     cmd2.Parameters.AddWithValue("@displayName", (string)ag["displayName"]);
                                                     cmd2.Parameters.AddWithValue("@rawInputs", (string)ag["rawInputs"]);
@@ -317,6 +318,9 @@ namespace fenriTra
                                         {
                                             lo = "success2";
                                             LogFileWrite(lo);
+                                            // An in-progress first row gives no day to start from; this row's own end date does.
+                                            if (endTime == oldStartTime)
+                                                endTime = endTime2;
                                             while (endTime < getEndCheckDate)
                                             {
 
@@ -340,7 +344,8 @@ namespace fenriTra
 
 
 
-                                                        if ((endgetTime != getEndCheckDate) && ((endTime != oldStartTime)))
+                                                        // An asset in progress is redone on its own row, and one whose end is at or past this table day has it already.
+                                                        if ((endgetTime != getEndCheckDate) && ((endTime != oldStartTime)) && rowEndDate != oldStartTime && rowEndDate < endTime)
                                                         {
                                                             lo = "success3";
                                                             LogFileWrite(lo);
@@ -352,7 +357,7 @@ namespace fenriTra
 
                                                             ASCIIEncoding encoding = new ASCIIEncoding();
                                                             // make the request
-                                                            string postData12 = "userName=" + globalClass.userName + "&passCode=" + globalClass.password1 + "&apiKey=" + globalClass.apiKey + "&assetCode=" + assetCode + "&startdatetime=" + start + "&enddatetime=" + end + "&action=routeplayback";
+                                                            string postData12 = "userName=" + Uri.EscapeDataString(globalClass.userName) + "&passCode=" + Uri.EscapeDataString(globalClass.password1) + "&apiKey=" + Uri.EscapeDataString(globalClass.apiKey) + "&assetCode=" + Uri.EscapeDataString(assetCode) + "&startdatetime=" + start + "&enddatetime=" + end + "&action=routeplayback";
 
                                                             byte[] data = encoding.GetBytes(postData12);
 
@@ -431,12 +436,12 @@ namespace fenriTra
                                                                         cmd1.Parameters.AddWithValue("@logTime", (string)ag["deviceTime"]);
                                                                         cmd1.Parameters.AddWithValue("@assetCode", assetCode);
                                                                         cmd1.Parameters.AddWithValue("@deviceTime", (string)ag["deviceTime"]);
-                                                                        cmd1.Parameters.AddWithValue("@latitude", Convert.ToDouble((string)ag["latitude"]));
-                                                                        cmd1.Parameters.AddWithValue("@longitude", Convert.ToDouble((string)ag["longitude"]));
-                                                                        cmd1.Parameters.AddWithValue("@speedKPH", Convert.ToDouble((string)ag["speedKPH"]));
-                                                                        cmd1.Parameters.AddWithValue("@heading", Convert.ToDouble((string)ag["heading"]));
-                                                                        cmd1.Parameters.AddWithValue("@batteryLevel", Convert.ToDouble((string)ag["batteryLevel"]));
-                                                                        cmd1.Parameters.AddWithValue("@mileAge", Convert.ToDouble((string)ag["mileAge"]));
+                                                                        cmd1.Parameters.AddWithValue("@latitude", Convert.ToDouble((string)ag["latitude"], CultureInfo.InvariantCulture));
+                                                                        cmd1.Parameters.AddWithValue("@longitude", Convert.ToDouble((string)ag["longitude"], CultureInfo.InvariantCulture));
+                                                                        cmd1.Parameters.AddWithValue("@speedKPH", Convert.ToDouble((string)ag["speedKPH"], CultureInfo.InvariantCulture));
+                                                                        cmd1.Parameters.AddWithValue("@heading", Convert.ToDouble((string)ag["heading"], CultureInfo.InvariantCulture));
+                                                                        cmd1.Parameters.AddWithValue("@batteryLevel", Convert.ToDouble((string)ag["batteryLevel"], CultureInfo.InvariantCulture));
+                                                                        cmd1.Parameters.AddWithValue("@mileAge", Convert.ToDouble((string)ag["mileAge"], CultureInfo.InvariantCulture));
                                                                         cmd1.Parameters.AddWithValue("@assetName", (string)ag["assetName"]);
                                                                         cmd1.Parameters.AddWithValue("@displayName", (string)ag["displayName"]);
                                                                         cmd1.Parameters.AddWithValue("@rawInputs", (string)ag["rawInputs"]);
@@ -495,7 +500,7 @@ namespace fenriTra
 
                                                             ASCIIEncoding encoding = new ASCIIEncoding();
                                                             // make the request
-                                                            string postData12 = "userName=" + globalClass.userName + "&passCode=" + globalClass.password1 + "&apiKey=" + globalClass.apiKey + "&assetCode=" + assetCode + "&startdatetime=" + start + "&enddatetime=" + end + "&action=routeplayback";
+                                                            string postData12 = "userName=" + Uri.EscapeDataString(globalClass.userName) + "&passCode=" + Uri.EscapeDataString(globalClass.password1) + "&apiKey=" + Uri.EscapeDataString(globalClass.apiKey) + "&assetCode=" + Uri.EscapeDataString(assetCode) + "&startdatetime=" + start + "&enddatetime=" + end + "&action=routeplayback";
 
                                                             byte[] data = encoding.GetBytes(postData12);
 
@@ -552,12 +557,12 @@ namespace fenriTra
                                                                     cmd2.Parameters.AddWithValue("@logTime", (string)ag["deviceTime"]);
                                                                     cmd2.Parameters.AddWithValue("@assetCode", assetCode);
                                                                     cmd2.Parameters.AddWithValue("@deviceTime", (string)ag["deviceTime"]);
-                                                                    cmd2.Parameters.AddWithValue("@latitude", Convert.ToDouble((string)ag["latitude"]));
-                                                                    cmd2.Parameters.AddWithValue("@longitude", Convert.ToDouble((string)ag["longitude"]));
-                                                                    cmd2.Parameters.AddWithValue("@speedKPH", Convert.ToDouble((string)ag["speedKPH"]));
-                                                                    cmd2.Parameters.AddWithValue("@heading", Convert.ToDouble((string)ag["heading"]));
-                                                                    cmd2.Parameters.AddWithValue("@batteryLevel", Convert.ToDouble((string)ag["batteryLevel"]));
-                                                                    cmd2.Parameters.AddWithValue("@mileAge", Convert.ToDouble((string)ag["mileAge"]));
+                                                                    cmd2.Parameters.AddWithValue("@latitude", Convert.ToDouble((string)ag["latitude"], CultureInfo.InvariantCulture));
+                                                                    cmd2.Parameters.AddWithValue("@longitude", Convert.ToDouble((string)ag["longitude"], CultureInfo.InvariantCulture));
+                                                                    cmd2.Parameters.AddWithValue("@speedKPH", Convert.ToDouble((string)ag["speedKPH"], CultureInfo.InvariantCulture));
+                                                                    cmd2.Parameters.AddWithValue("@heading", Convert.ToDouble((string)ag["heading"], CultureInfo.InvariantCulture));
+                                                                    cmd2.Parameters.AddWithValue("@batteryLevel", Convert.ToDouble((string)ag["batteryLevel"], CultureInfo.InvariantCulture));
+                                                                    cmd2.Parameters.AddWithValue("@mileAge", Convert.ToDouble((string)ag["mileAge"], CultureInfo.InvariantCulture));
                                                                     cmd2.Parameters.AddWithValue("@assetName", (string)ag["assetName"]);
                                                                     cmd2.Parameters.AddWithValue("@displayName", (string)ag["displayName"]);
                                                                     cmd2.Parameters.AddWithValue("@rawInputs", (string)ag["rawInputs"]);

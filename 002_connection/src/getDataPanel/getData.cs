@@ -30,7 +30,7 @@ namespace getDataPanel
             }
             assetid = assetid.TrimEnd(',');
             System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
-            string postData = "userName=" + globalClass.userName + "&passCode=" + globalClass.password1 + "&apiKey=" + globalClass.apiKey + "&assetCode=" + assetid + "&action=" + "getlivedata";
+            string postData = "userName=" + Uri.EscapeDataString(globalClass.userName) + "&passCode=" + Uri.EscapeDataString(globalClass.password1) + "&apiKey=" + Uri.EscapeDataString(globalClass.apiKey) + "&assetCode=" + Uri.EscapeDataString(assetid) + "&action=" + "getlivedata";
             byte[] data = encoding.GetBytes(postData);
             WebRequest request = WebRequest.Create(globalClass.apiUrl);
             request.Method = "POST";
@@ -52,7 +52,7 @@ namespace getDataPanel
         public static string check_valid_key()
         {
             System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
-            string postData = "hostName=" + globalClass.hostName + "&userName=" + globalClass.userName + "&passCode=" + globalClass.password1 + "&apiKey=" + globalClass.apiKey + "&action=" + "validatehost";
+            string postData = "hostName=" + Uri.EscapeDataString(globalClass.hostName) + "&userName=" + Uri.EscapeDataString(globalClass.userName) + "&passCode=" + Uri.EscapeDataString(globalClass.password1) + "&apiKey=" + Uri.EscapeDataString(globalClass.apiKey) + "&action=" + "validatehost";
             byte[] data = encoding.GetBytes(postData);
             WebRequest request = WebRequest.Create(globalClass.apiUrl);
             request.Method = "POST";
@@ -76,7 +76,7 @@ namespace getDataPanel
         public static string Get_All_asset()
         {
             System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
-            string postData = "userName=" + globalClass.userName + "&passCode=" + globalClass.password1 + "&apiKey=" + globalClass.apiKey + "&action=" + "getallasset";
+            string postData = "userName=" + Uri.EscapeDataString(globalClass.userName) + "&passCode=" + Uri.EscapeDataString(globalClass.password1) + "&apiKey=" + Uri.EscapeDataString(globalClass.apiKey) + "&action=" + "getallasset";
             byte[] data = encoding.GetBytes(postData);
             WebRequest request = WebRequest.Create(globalClass.apiUrl);
             request.Method = "POST";

@@ -28,7 +28,7 @@ namespace module1Panel
             }
             catch
             {
-                return dt;
+                return new DataTable();
             }
             finally
             {
@@ -47,7 +47,7 @@ namespace module1Panel
             }
             catch
             {
-                return dt;
+                return new DataTable();
             }
             finally
             {
@@ -66,7 +66,7 @@ namespace module1Panel
             }
             catch
             {
-                return dt;
+                return new DataTable();
             }
             finally
             {

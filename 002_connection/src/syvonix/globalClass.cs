@@ -17,7 +17,7 @@ namespace syvonix
         public static string mySqlpassword = "";
         public static string path = "";
         // The tracking service and the host pinged to check the network, read once from the environment.
-        public static string apiUrl = System.Environment.GetEnvironmentVariable("SYVONIX_API_URL") ?? "http://api.tracking.example/apiKeyfunctions.php";
+        public static string apiUrl = System.Environment.GetEnvironmentVariable("SYVONIX_API_URL") ?? "https://api.tracking.example/apiKeyfunctions.php";
         public static string pingHost = System.Environment.GetEnvironmentVariable("SYVONIX_PING_HOST") ?? "8.8.8.8";
     }
 }
