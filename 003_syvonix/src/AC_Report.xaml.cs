@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Data;
 using System.Windows;
@@ -97,13 +98,12 @@ namespace syvonix
             string ddd = (cmbNoofDays.SelectedItem as ComboBoxItem).Content.ToString();
             int days = Convert.ToInt32((ddd));
             DateTime endDate = Convert.ToDateTime(fDate.AddDays(days).ToString("yyyy-MM-dd"));
-            // The day is advanced before the query, so the fetched dates are From+1 through
-            // From+days. With days = 3 that is three queries, and the From day itself is not among
-            // them.
+            // The day is read before it is advanced, so the fetched dates are From through
+            // From+days-1. With days = 3 that is three queries, starting with the From day.
             while (fDate.Date < endDate.Date)
             {
-                fDate = fDate.AddDays(1.0);
                 string date = fDate.ToString("yyyy-MM-dd");
+                fDate = fDate.AddDays(1.0);
                 dt1 = module.GetACReportbyDate(Convert.ToString(cmbDeviceList.SelectedValue), date);
                 if (dt1.Rows.Count > 0)
                 {
@@ -135,20 +135,24 @@ namespace syvonix
                                 startLat = dt1.Rows[i]["latitude"].ToString();
                                 startLong = dt1.Rows[i]["longitude"].ToString();
                                 // There is one synchronous lookup per transition. A failed
-                                // download or unparsable reply throws out of the handler and ends
-                                // the whole report.
-                                string url = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + dt1.Rows[i]["latitude"].ToString() + "," + dt1.Rows[i]["longitude"].ToString() + "&sensor=false";
+                                // download leaves the address empty and the report goes on.
+                                string url = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + Convert.ToString(dt1.Rows[i]["latitude"], CultureInfo.InvariantCulture) + "," + Convert.ToString(dt1.Rows[i]["longitude"], CultureInfo.InvariantCulture) + "&sensor=false";
                                 WebClient webClient = new WebClient();
-                                string result = webClient.DownloadString(url);
-                                XDocument xmlResult = XDocument.Parse(result);
-                                // Only the first formatted_address is used. If there is none, the
-                                // address from the previous lookup is kept.
-                                foreach (XElement element in xmlResult.Descendants("formatted_address"))
+                                startAdress = "";
+                                try
                                 {
-                                    XContainer xMLFleet = element;
-                                    startAdress = "" + xMLFleet.FirstNode;
-                                    break;
+                                    string result = webClient.DownloadString(url);
+                                    XDocument xmlResult = XDocument.Parse(result);
+                                    // Only the first formatted_address is used. If there is none, the
+                                    // address stays empty.
+                                    foreach (XElement element in xmlResult.Descendants("formatted_address"))
+                                    {
+                                        XContainer xMLFleet = element;
+                                        startAdress = "" + xMLFleet.FirstNode;
+                                        break;
+                                    }
                                 }
+                                catch (WebException) { }
                                 flag1 = 1;
                             }
                             // An off row only closes an open period. Off rows while no period is
@@ -159,16 +163,21 @@ namespace syvonix
                                 stopLat = dt1.Rows[i]["latitude"].ToString();
                                 stopLong = dt1.Rows[i]["longitude"].ToString();
 
-                                string url1 = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + dt1.Rows[i]["latitude"].ToString() + "," + dt1.Rows[i]["longitude"].ToString() + "&sensor=false";
+                                string url1 = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + Convert.ToString(dt1.Rows[i]["latitude"], CultureInfo.InvariantCulture) + "," + Convert.ToString(dt1.Rows[i]["longitude"], CultureInfo.InvariantCulture) + "&sensor=false";
                                 WebClient webClient1 = new WebClient();
-                                string result1 = webClient1.DownloadString(url1);
-                                XDocument xmlResult1 = XDocument.Parse(result1);
-                                foreach (XElement element in xmlResult1.Descendants("formatted_address"))
+                                stopAdress = "";
+                                try
                                 {
-                                    XContainer xMLFleet = element;
-                                    stopAdress = "" + xMLFleet.FirstNode;
-                                    break;
+                                    string result1 = webClient1.DownloadString(url1);
+                                    XDocument xmlResult1 = XDocument.Parse(result1);
+                                    foreach (XElement element in xmlResult1.Descendants("formatted_address"))
+                                    {
+                                        XContainer xMLFleet = element;
+                                        stopAdress = "" + xMLFleet.FirstNode;
+                                        break;
+                                    }
                                 }
+                                catch (WebException) { }
                                 flag1 = 0;
 
                                 // The duration is stop minus start as a TimeSpan string. For
@@ -192,23 +201,28 @@ namespace syvonix
                                 startTime = dt1.Rows[i]["deviceTime"].ToString();
                                 startLat = dt1.Rows[i]["latitude"].ToString();
                                 startLong = dt1.Rows[i]["longitude"].ToString();
-                                string url = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + dt1.Rows[i]["latitude"].ToString() + "," + dt1.Rows[i]["longitude"].ToString() + "&sensor=false";
+                                string url = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + Convert.ToString(dt1.Rows[i]["latitude"], CultureInfo.InvariantCulture) + "," + Convert.ToString(dt1.Rows[i]["longitude"], CultureInfo.InvariantCulture) + "&sensor=false";
                                 WebClient webClient = new WebClient();
-                                string result = webClient.DownloadString(url);
-                                XDocument xmlResult = XDocument.Parse(result);
-                                foreach (XElement element in xmlResult.Descendants("formatted_address"))
+                                startAdress = "";
+                                try
                                 {
-                                    XContainer xMLFleet = element;
-                                    startAdress = "" + xMLFleet.FirstNode;
-                                    break;
+                                    string result = webClient.DownloadString(url);
+                                    XDocument xmlResult = XDocument.Parse(result);
+                                    foreach (XElement element in xmlResult.Descendants("formatted_address"))
+                                    {
+                                        XContainer xMLFleet = element;
+                                        startAdress = "" + xMLFleet.FirstNode;
+                                        break;
+                                    }
                                 }
+                                catch (WebException) { }
                                 flag1 = 1;
                             }
                         }
                     }
-                    // This is reassigned only for days that returned rows. If no day has rows, the
-                    // grid stays empty.
-                    Grd_AC_Report.ItemsSource = acReport;
+                    // This is reassigned only for days that returned rows, each time with a new list
+                    // so the grid reads the rows added since. If no day has rows, the grid stays empty.
+                    Grd_AC_Report.ItemsSource = new List<Class_AC_Report>(acReport);
                 }
             }
         }

@@ -1,5 +1,6 @@
 using module1Panel;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Data;
 using System.Net;
@@ -92,12 +93,12 @@ namespace syvoNix
             int day = Convert.ToInt32(d);
             DateTime date_to = Convert.ToDateTime(date_from.AddDays(day).ToString("yyyy-MM-dd"));
 
-            // The day is advanced before the query, so the From date itself is not read. With From
-            // on day D and 3 days, the days read are D+1, D+2 and D+3.
+            // The day is read before it is advanced, so with From on day D and 3 days, the days
+            // read are D, D+1 and D+2.
             while (date_from.Date < date_to.Date)
             {
-                date_from = date_from.AddDays(1);
                 string date_from1 = date_from.ToString("yyyy-MM-dd");
+                date_from = date_from.AddDays(1);
 
 
                 dt1 = module.GetIgnReportbyDate(Convert.ToString(cmbDeviceList.SelectedValue), date_from1);
@@ -130,18 +131,23 @@ namespace syvoNix
 
 
                                 // One synchronous request is made per transition, on the UI
-                                // thread. A network failure throws out of the click handler.
-                                string url = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + dt1.Rows[i]["latitude"].ToString() + "," + dt1.Rows[i]["longitude"].ToString() + "&sensor=false";
-                                string text = new WebClient().DownloadString(url);
-                                XDocument xmlDoc = XDocument.Parse(text);
-                                // Only the first formatted_address is used. If the reply has none,
-                                // the address keeps its value from the previous period.
-                                foreach (XElement streetaddress in xmlDoc.Descendants("formatted_address"))
+                                // thread. A network failure leaves the address empty.
+                                string url = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + Convert.ToString(dt1.Rows[i]["latitude"], CultureInfo.InvariantCulture) + "," + Convert.ToString(dt1.Rows[i]["longitude"], CultureInfo.InvariantCulture) + "&sensor=false";
+                                startAddress = "";
+                                try
                                 {
-                                    XElement element = streetaddress;
-                                    startAddress = string.Concat(element.FirstNode);
-                                    break;
+                                    string text = new WebClient().DownloadString(url);
+                                    XDocument xmlDoc = XDocument.Parse(text);
+                                    // Only the first formatted_address is used. If the reply has none,
+                                    // the address stays empty.
+                                    foreach (XElement streetaddress in xmlDoc.Descendants("formatted_address"))
+                                    {
+                                        XElement element = streetaddress;
+                                        startAddress = string.Concat(element.FirstNode);
+                                        break;
+                                    }
                                 }
+                                catch (WebException) { }
                                 e_o = 1;
 
                             }
@@ -156,15 +162,20 @@ namespace syvoNix
                                 Endlongitude = dt1.Rows[i]["longitude"].ToString();
 
 
-                                string url = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + dt1.Rows[i]["latitude"].ToString() + "," + dt1.Rows[i]["longitude"].ToString() + "&sensor=false";
-                                string text = new WebClient().DownloadString(url);
-                                XDocument xmlDoc = XDocument.Parse(text);
-                                foreach (XElement streetaddress in xmlDoc.Descendants("formatted_address"))
+                                string url = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + Convert.ToString(dt1.Rows[i]["latitude"], CultureInfo.InvariantCulture) + "," + Convert.ToString(dt1.Rows[i]["longitude"], CultureInfo.InvariantCulture) + "&sensor=false";
+                                endAddress = "";
+                                try
                                 {
-                                    XElement element = streetaddress;
-                                    endAddress = string.Concat(element.FirstNode);
-                                    break;
+                                    string text = new WebClient().DownloadString(url);
+                                    XDocument xmlDoc = XDocument.Parse(text);
+                                    foreach (XElement streetaddress in xmlDoc.Descendants("formatted_address"))
+                                    {
+                                        XElement element = streetaddress;
+                                        endAddress = string.Concat(element.FirstNode);
+                                        break;
+                                    }
                                 }
+                                catch (WebException) { }
                                 e_o = 0;
 
                                 // Both times are reparsed from their strings. An on time of
@@ -195,23 +206,29 @@ namespace syvoNix
                                 startTime_ign_on = dt1.Rows[i]["deviceTime"].ToString();
                                 startlocat = dt1.Rows[i]["latitude"].ToString();
                                 startlongitude = dt1.Rows[i]["longitude"].ToString();
-                                string url = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + dt1.Rows[i]["latitude"].ToString() + "," + dt1.Rows[i]["longitude"].ToString() + "&sensor=false";
-                                string text = new WebClient().DownloadString(url);
-                                XDocument xmlDoc = XDocument.Parse(text);
-                                foreach (XElement streetaddress in xmlDoc.Descendants("formatted_address"))
+                                string url = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + Convert.ToString(dt1.Rows[i]["latitude"], CultureInfo.InvariantCulture) + "," + Convert.ToString(dt1.Rows[i]["longitude"], CultureInfo.InvariantCulture) + "&sensor=false";
+                                startAddress = "";
+                                try
                                 {
-                                    XElement element = streetaddress;
-                                    startAddress = string.Concat(element.FirstNode);
-                                    break;
+                                    string text = new WebClient().DownloadString(url);
+                                    XDocument xmlDoc = XDocument.Parse(text);
+                                    foreach (XElement streetaddress in xmlDoc.Descendants("formatted_address"))
+                                    {
+                                        XElement element = streetaddress;
+                                        startAddress = string.Concat(element.FirstNode);
+                                        break;
+                                    }
                                 }
+                                catch (WebException) { }
                                 e_o = 1;
 
                             }
                         }
 
                     }
-                    // If no day returns rows, the grid is visible but has no source.
-                    Grd_Ign_Report.ItemsSource = IgnReport;
+                    // A new list each time, so the grid reads the rows added since. If no day
+                    // returns rows, the grid is visible but has no source.
+                    Grd_Ign_Report.ItemsSource = new List<Class_Ign_Report>(IgnReport);
                 }
             }
         }

@@ -2,6 +2,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -103,7 +104,7 @@ namespace syvonix
 
                     ASCIIEncoding encoding = new ASCIIEncoding();
 
-                    string postData = "userName=" + globalClass.userName + "&passCode=" + globalClass.password1 + "&apiKey=" + globalClass.apiKey + "&assetCode=" + device_ID + "&startdatetime=" + utc_started_time + "&enddatetime=" + utc_ended_time + "&action=GetDailyReportsByDateNew";
+                    string postData = "userName=" + Uri.EscapeDataString(globalClass.userName) + "&passCode=" + Uri.EscapeDataString(globalClass.password1) + "&apiKey=" + Uri.EscapeDataString(globalClass.apiKey) + "&assetCode=" + Uri.EscapeDataString(device_ID) + "&startdatetime=" + utc_started_time + "&enddatetime=" + utc_ended_time + "&action=GetDailyReportsByDateNew";
     
                     byte[] data = encoding.GetBytes(postData);
 
@@ -111,11 +112,21 @@ namespace syvonix
                     request.Method = "POST";
                     request.ContentType = "application/x-www-form-urlencoded";
                     request.ContentLength = data.Length;
-                    Stream stream = request.GetRequestStream();
-                    stream.Write(data, 0, data.Length);
-                    stream.Close();
+                    Stream stream;
+                    WebResponse response;
+                    try
+                    {
+                        stream = request.GetRequestStream();
+                        stream.Write(data, 0, data.Length);
+                        stream.Close();
 
-                    WebResponse response = request.GetResponse();
+                        response = request.GetResponse();
+                    }
+                    catch (WebException)
+                    {
+                        // This asset's summary cannot be fetched; the other assets are still reported.
+                        continue;
+                    }
                     stream = response.GetResponseStream();
 
                     string responsefromserver = "";
@@ -127,7 +138,7 @@ namespace syvonix
 
                     JObject o = JObject.Parse(responsefromserver);
                     JArray items = (JArray)o["response"]["data"];
-                    if (items.Count > 0)
+                    if (items != null && items.Count > 0)
                     {
                         for (int y = 0; y < items.Count; y++)
                         {
@@ -135,54 +146,69 @@ namespace syvonix
 
                             JObject json = (JObject)items[y];
 
-                            string getstartlocation = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + Convert.ToDouble((string)json["startLatitude"]) + "," + Convert.ToDouble((string)json["startLongitude"]) + "&sensor=false";
+                            string getstartlocation = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + (string)json["startLatitude"] + "," + (string)json["startLongitude"] + "&sensor=false";
                             var webClientstart = new WebClient();
-                            var resultstart = webClientstart.DownloadString(getstartlocation);
-                            var xdoc4start = XDocument.Parse(resultstart);
-
-                            foreach (XElement xel1 in xdoc4start.Descendants("formatted_address"))
+                            start_Loc = "";
+                            try
                             {
-                                start_Loc = xel1.FirstNode + "";
-                                break;
-                            }
+                                var resultstart = webClientstart.DownloadString(getstartlocation);
+                                var xdoc4start = XDocument.Parse(resultstart);
 
-                            string getendlocation = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + Convert.ToDouble((string)json["endLatitude"]) + "," + Convert.ToDouble((string)json["endLongitude"]) + "&sensor=false";
+                                foreach (XElement xel1 in xdoc4start.Descendants("formatted_address"))
+                                {
+                                    start_Loc = xel1.FirstNode + "";
+                                    break;
+                                }
+                            }
+                            catch (WebException) { }
+
+                            string getendlocation = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + (string)json["endLatitude"] + "," + (string)json["endLongitude"] + "&sensor=false";
                             var webClientend = new WebClient();
-                            var resultend = webClientend.DownloadString(getendlocation);
-                            var xdoc4end = XDocument.Parse(resultend);
-
-                            foreach (XElement xel1 in xdoc4end.Descendants("formatted_address"))
+                            end_Loc = "";
+                            try
                             {
-                                end_Loc = xel1.FirstNode + "";
-                                break;
-                            }
+                                var resultend = webClientend.DownloadString(getendlocation);
+                                var xdoc4end = XDocument.Parse(resultend);
 
-                            string getlocation = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + Convert.ToDouble((string)json["maxSpeedLatitude"]) + "," + Convert.ToDouble((string)json["maxSpeedLongitude"]) + "&sensor=false";
+                                foreach (XElement xel1 in xdoc4end.Descendants("formatted_address"))
+                                {
+                                    end_Loc = xel1.FirstNode + "";
+                                    break;
+                                }
+                            }
+                            catch (WebException) { }
+
+                            string getlocation = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + (string)json["maxSpeedLatitude"] + "," + (string)json["maxSpeedLongitude"] + "&sensor=false";
                             var webClient = new WebClient();
-                            var result = webClient.DownloadString(getlocation);
-                            var xdoc4 = XDocument.Parse(result);
-
-                            foreach (XElement xel1 in xdoc4.Descendants("formatted_address"))
+                            loc = "";
+                            try
                             {
-                                loc = xel1.FirstNode + "";
-                                break;
+                                var result = webClient.DownloadString(getlocation);
+                                var xdoc4 = XDocument.Parse(result);
+
+                                foreach (XElement xel1 in xdoc4.Descendants("formatted_address"))
+                                {
+                                    loc = xel1.FirstNode + "";
+                                    break;
+                                }
                             }
+                            catch (WebException) { }
 
                             dailyreport.Add(new Class_daily_Report
                             {
                                 assetCode = dt3.Rows[i]["assetCode"].ToString(),
                                 assetName = dt3.Rows[i]["assetName"].ToString(),
-                                startLatitude = Convert.ToDouble((string)json["startLatitude"]),
-                                startLongitude = Convert.ToDouble((string)json["startLongitude"]),
-                                endLatitude = Convert.ToDouble((string)json["endLatitude"]),
-                                endLongitude = Convert.ToDouble((string)json["endLongitude"]),
+                                startLatitude = Convert.ToDouble((string)json["startLatitude"], CultureInfo.InvariantCulture),
+                                startLongitude = Convert.ToDouble((string)json["startLongitude"], CultureInfo.InvariantCulture),
+                                endLatitude = Convert.ToDouble((string)json["endLatitude"], CultureInfo.InvariantCulture),
+                                endLongitude = Convert.ToDouble((string)json["endLongitude"], CultureInfo.InvariantCulture),
                                 startDeviceTime = Convert.ToDateTime((string)json["startDeviceTime"]),
                                 endDeviceTime = Convert.ToDateTime((string)json["endDeviceTime"]),
-                                maxSpeed = Convert.ToDouble((string)json["maxSpeed"]),
+                                maxSpeed = Convert.ToDouble((string)json["maxSpeed"], CultureInfo.InvariantCulture),
                                 maxSpeedDateTime = Convert.ToDateTime((string)json["maxSpeedDateTime"]),
-                                maxSpeedLatitude = Convert.ToDouble((string)json["maxSpeedLatitude"]),
-                                maxSpeedLongitude = Convert.ToDouble((string)json["maxSpeedLongitude"]),
-                                distance = Convert.ToDouble((string)json["distance"]),
+                                maxSpeedLatitude = Convert.ToDouble((string)json["maxSpeedLatitude"], CultureInfo.InvariantCulture),
+                                maxSpeedLongitude = Convert.ToDouble((string)json["maxSpeedLongitude"], CultureInfo.InvariantCulture),
+                                distance = Convert.ToDouble((string)json["distance"], CultureInfo.InvariantCulture),
                                 reportDate = Convert.ToDateTime((string)json["reportDate"]),
                                 startLocation = start_Loc,
                                 endLocation = end_Loc,

@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Data;
+using System.Globalization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Type = System.Type;
@@ -91,8 +92,12 @@ namespace syvoNix
             // List reference raises no change and List itself sends no notifications.
             Grd_Monthly_Report.ItemsSource = null;
 
-            // An empty picker makes Convert.ToDateTime throw FormatException here, before any
-            // request is sent.
+            // An empty picker stops here with a message, before any request is sent.
+            if (string.IsNullOrEmpty(dtpFrom.Text) || string.IsNullOrEmpty(dtpTo.Text))
+            {
+                System.Windows.MessageBox.Show("please enter the correct information!");
+                return;
+            }
             DateTime fromdt = Convert.ToDateTime(dtpFrom.Text);
             DateTime todt = Convert.ToDateTime(dtpTo.Text);
             // Only the day is sent; a picked 2020-07-01 08:30 goes out as "2020-07-01".
@@ -130,7 +135,7 @@ namespace syvoNix
             assetname = cmbDeviceList.Text;
 
             ASCIIEncoding encoding = new ASCIIEncoding();
-            string postData = "userName=" + globalClass.userName + "&passCode=" + globalClass.password1 + "&apiKey=" + globalClass.apiKey + "&assetCode=" + asset + "&startdatetime=" + startDateTime + "&enddatetime=" + endDateTime + "&action=GetDailyReportsByDateNew";
+            string postData = "userName=" + Uri.EscapeDataString(globalClass.userName) + "&passCode=" + Uri.EscapeDataString(globalClass.password1) + "&apiKey=" + Uri.EscapeDataString(globalClass.apiKey) + "&assetCode=" + Uri.EscapeDataString(asset) + "&startdatetime=" + startDateTime + "&enddatetime=" + endDateTime + "&action=GetDailyReportsByDateNew";
             byte[] data = encoding.GetBytes(postData);
 
             // Prepare web request...
@@ -163,9 +168,9 @@ namespace syvoNix
                 {
                     JObject masReport = (JObject)items[i];
 
-                    // Both the parse and the string concatenation use the current culture, so the
-                    // decimal separator in the URL follows it.
-                    string url = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + Convert.ToDouble((string)masReport["startLatitude"]) + "," + Convert.ToDouble((string)masReport["startLongitude"]) + "&sensor=false";
+                    // The coordinates go into the URL as the service wrote them, with a dot
+                    // whatever the culture.
+                    string url = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + (string)masReport["startLatitude"] + "," + (string)masReport["startLongitude"] + "&sensor=false";
                     string locationString = new WebClient().DownloadString(url);
                     XDocument loaded = XDocument.Parse(locationString);
 
@@ -177,7 +182,7 @@ namespace syvoNix
                         break;
                     }
 
-                    string url1 = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + Convert.ToDouble((string)masReport["endLatitude"]) + "," + Convert.ToDouble((string)masReport["endLongitude"]) + "&sensor=false";
+                    string url1 = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + (string)masReport["endLatitude"] + "," + (string)masReport["endLongitude"] + "&sensor=false";
                     string locationString1 = new WebClient().DownloadString(url1);
                     XDocument loaded1 = XDocument.Parse(locationString1);
 
@@ -187,7 +192,7 @@ namespace syvoNix
                         break;
                     }
 
-                    string url2 = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + Convert.ToDouble((string)masReport["maxSpeedLatitude"]) + "," + Convert.ToDouble((string)masReport["maxSpeedLongitude"]) + "&sensor=false";
+                    string url2 = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + (string)masReport["maxSpeedLatitude"] + "," + (string)masReport["maxSpeedLongitude"] + "&sensor=false";
                     string locationString2 = new WebClient().DownloadString(url2);
                     XDocument loaded2 = XDocument.Parse(locationString2);
 
@@ -203,17 +208,17 @@ namespace syvoNix
                     {
                         assetCode = asset,
                         assetName = assetname,
-                        startLatitude = Convert.ToDouble((string)masReport["startLatitude"]),
-                        startLongitude = Convert.ToDouble((string)masReport["startLongitude"]),
-                        endLatitude = Convert.ToDouble((string)masReport["endLatitude"]),
-                        endLongitude = Convert.ToDouble((string)masReport["endLongitude"]),
+                        startLatitude = Convert.ToDouble((string)masReport["startLatitude"], CultureInfo.InvariantCulture),
+                        startLongitude = Convert.ToDouble((string)masReport["startLongitude"], CultureInfo.InvariantCulture),
+                        endLatitude = Convert.ToDouble((string)masReport["endLatitude"], CultureInfo.InvariantCulture),
+                        endLongitude = Convert.ToDouble((string)masReport["endLongitude"], CultureInfo.InvariantCulture),
                         startDeviceTime = (string)masReport["startDeviceTime"],
                         endDeviceTime = (string)masReport["endDeviceTime"],
-                        maxSpeed = Convert.ToDouble((string)masReport["maxSpeed"]),
+                        maxSpeed = Convert.ToDouble((string)masReport["maxSpeed"], CultureInfo.InvariantCulture),
                         maxSpeedDateTime = Convert.ToDateTime((string)masReport["maxSpeedDateTime"]),
-                        maxSpeedLatitude = Convert.ToDouble((string)masReport["maxSpeedLatitude"]),
-                        maxSpeedLongitude = Convert.ToDouble((string)masReport["maxSpeedLongitude"]),
-                        distance = Convert.ToDouble((string)masReport["distance"]),
+                        maxSpeedLatitude = Convert.ToDouble((string)masReport["maxSpeedLatitude"], CultureInfo.InvariantCulture),
+                        maxSpeedLongitude = Convert.ToDouble((string)masReport["maxSpeedLongitude"], CultureInfo.InvariantCulture),
+                        distance = Convert.ToDouble((string)masReport["distance"], CultureInfo.InvariantCulture),
                         reportDate = Convert.ToDateTime((string)masReport["reportDate"]).ToString("yyyy-MM-dd"),
                         startLocation = startLocation,
                         endLocation = endLocation,

@@ -3,6 +3,7 @@ using GMap.NET.WindowsForms;
 using GMap.NET.WindowsForms.Markers;
 using module1Panel;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Data;
 using System.Net;
@@ -61,10 +62,10 @@ namespace syvonix
             DateTime fDate = Convert.ToDateTime(sDate.AddDays(nODays).ToString("yyyy-MM-dd"));
             while (sDate.Date < fDate.Date)
             {
-                // The day is advanced before the query. With 3 days selected, the days queried are
-                // From+1, From+2 and From+3, and the From date itself is not queried.
-                sDate = sDate.AddDays(1);
+                // The day is read before it is advanced. With 3 days selected, the days queried are
+                // From, From+1 and From+2.
                 String toDate = sDate.ToString("yyyy-MM-dd");
+                sDate = sDate.AddDays(1);
                 dt1 = module.GetBatteryReportbyDate(Convert.ToString(cmbDeviceList.SelectedValue), toDate);
                 if (dt1.Rows.Count > 0)
                 {
@@ -92,17 +93,22 @@ namespace syvonix
                                     startTime = dt1.Rows[j]["deviceTime"].ToString();
                                     startLatitude = dt1.Rows[j]["latitude"].ToString();
                                     startLongitude = dt1.Rows[j]["longitude"].ToString();
-                                    string latlongadd = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + dt1.Rows[j]["latitude"].ToString() + "," + dt1.Rows[j]["longitude"].ToString() + "&sensor=false";
-                                    string xmlString = new WebClient().DownloadString(latlongadd);
-
-                                    System.Xml.Linq.XDocument xmlElm = System.Xml.Linq.XDocument.Parse(xmlString);
-
-                                    foreach (XElement element in xmlElm.Descendants("formatted_address"))
+                                    string latlongadd = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + Convert.ToString(dt1.Rows[j]["latitude"], CultureInfo.InvariantCulture) + "," + Convert.ToString(dt1.Rows[j]["longitude"], CultureInfo.InvariantCulture) + "&sensor=false";
+                                    startAddress = "";
+                                    try
                                     {
-                                       XElement add = element;
-                                        startAddress = "" + add.FirstNode;
-                                        break;
+                                        string xmlString = new WebClient().DownloadString(latlongadd);
+
+                                        System.Xml.Linq.XDocument xmlElm = System.Xml.Linq.XDocument.Parse(xmlString);
+
+                                        foreach (XElement element in xmlElm.Descendants("formatted_address"))
+                                        {
+                                           XElement add = element;
+                                            startAddress = "" + add.FirstNode;
+                                            break;
+                                        }
                                     }
+                                    catch (WebException) { }
                                     insertDataTime1 = 1;
                                 }
                             }
@@ -114,17 +120,22 @@ namespace syvonix
                                 stopTime = dt1.Rows[j]["deviceTime"].ToString();
                                 EndLatitude = dt1.Rows[j]["latitude"].ToString();
                                 EndLongitude = dt1.Rows[j]["longitude"].ToString();
-                                string latlongadd = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + dt1.Rows[j]["latitude"].ToString() + "," + dt1.Rows[j]["longitude"].ToString() + "&sensor=false";
-                                string xmlString = new WebClient().DownloadString(latlongadd);
-
-                                System.Xml.Linq.XDocument xmlElm = System.Xml.Linq.XDocument.Parse(xmlString);
-
-                                foreach (XElement element in xmlElm.Descendants("formatted_address"))
+                                string latlongadd = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + Convert.ToString(dt1.Rows[j]["latitude"], CultureInfo.InvariantCulture) + "," + Convert.ToString(dt1.Rows[j]["longitude"], CultureInfo.InvariantCulture) + "&sensor=false";
+                                stopAddress = "";
+                                try
                                 {
-                                    XElement add = element;
-                                    stopAddress = "" + add.FirstNode;
-                                    break;
+                                    string xmlString = new WebClient().DownloadString(latlongadd);
+
+                                    System.Xml.Linq.XDocument xmlElm = System.Xml.Linq.XDocument.Parse(xmlString);
+
+                                    foreach (XElement element in xmlElm.Descendants("formatted_address"))
+                                    {
+                                        XElement add = element;
+                                        stopAddress = "" + add.FirstNode;
+                                        break;
+                                    }
                                 }
+                                catch (WebException) { }
                                 insertDataTime1 = 0;
                                 timeDifference = DateTime.Parse(stopTime) - DateTime.Parse(startTime);
                                 timeDiff = Convert.ToString(timeDifference);
@@ -135,24 +146,29 @@ namespace syvonix
                                 startTime = dt1.Rows[j]["deviceTime"].ToString();
                                 startLatitude = dt1.Rows[j]["latitude"].ToString();
                                 startLongitude = dt1.Rows[j]["longitude"].ToString();
-                                string latlongadd = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + dt1.Rows[j]["latitude"].ToString() + "," + dt1.Rows[j]["longitude"].ToString() + "&sensor=false";
-                                string xmlString = new WebClient().DownloadString(latlongadd);
-
-                                System.Xml.Linq.XDocument xmlElm = System.Xml.Linq.XDocument.Parse(xmlString);
-
-                                foreach (XElement element in xmlElm.Descendants("formatted_address"))
+                                string latlongadd = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + Convert.ToString(dt1.Rows[j]["latitude"], CultureInfo.InvariantCulture) + "," + Convert.ToString(dt1.Rows[j]["longitude"], CultureInfo.InvariantCulture) + "&sensor=false";
+                                startAddress = "";
+                                try
                                 {
-                                    XElement add = element;
-                                    startAddress = "" + add.FirstNode;
-                                    break;
+                                    string xmlString = new WebClient().DownloadString(latlongadd);
+
+                                    System.Xml.Linq.XDocument xmlElm = System.Xml.Linq.XDocument.Parse(xmlString);
+
+                                    foreach (XElement element in xmlElm.Descendants("formatted_address"))
+                                    {
+                                        XElement add = element;
+                                        startAddress = "" + add.FirstNode;
+                                        break;
+                                    }
                                 }
+                                catch (WebException) { }
                                 insertDataTime1 = 1;
                             }
                         }
                     }
-                    // The grid is rebound after every day that returned rows, always to the same
-                    // growing list.
-                    Grd_Battery_Report.ItemsSource = batteryReport;
+                    // The grid is rebound after every day that returned rows, each time to a new
+                    // copy of the growing list, so it reads the rows added since.
+                    Grd_Battery_Report.ItemsSource = new List<Class_Battery_Report>(batteryReport);
                 }
             }
         }

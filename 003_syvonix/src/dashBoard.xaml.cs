@@ -1,5 +1,6 @@
 using module1Panel;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
@@ -78,8 +79,8 @@ namespace syvoNix
         /// </summary>
         public void bind_deviceList()
         {
-            // This is set once outside the loop. A device whose reply has no formatted_address
-            // therefore shows the previous device's address, or "Location" for the first device.
+            // This is set again for each device, so one whose reply has no formatted_address
+            // shows "Location".
             string address = "Location";
             List<Devicelist> devicelist = new List<Devicelist>();
             dt = module.selectDeviceList();
@@ -88,7 +89,8 @@ namespace syvoNix
 
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
-                    string url = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + dt.Rows[i]["latitude"].ToString() + "," + dt.Rows[i]["longitude"].ToString() + "&sensor=false";
+                    address = "Location";
+                    string url = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + Convert.ToString(dt.Rows[i]["latitude"], CultureInfo.InvariantCulture) + "," + Convert.ToString(dt.Rows[i]["longitude"], CultureInfo.InvariantCulture) + "&sensor=false";
                     string text = new WebClient().DownloadString(url);
                     XDocument xmlDoc = XDocument.Parse(text);
                     foreach (XElement streetaddress in xmlDoc.Descendants("formatted_address"))

@@ -40,15 +40,27 @@ namespace syvonix
                 string schemaConStr = schemaConBuilder.ConnectionString;
                 
                 MySqlConnection schema_con = new MySqlConnection(schemaConStr);
-                schema_con.Open();
-                MySqlCommand schema_create = new MySqlCommand("CREATE DATABASE  IF NOT EXISTS `syvonix4`;", schema_con);
-                schema_create.ExecuteNonQuery();
-                schema_create.Dispose();
+                // A wrong user name or password is told to the user, who can correct it.
+                try
+                {
+                    schema_con.Open();
+                    MySqlCommand schema_create = new MySqlCommand("CREATE DATABASE  IF NOT EXISTS `syvonix4`;", schema_con);
+                    schema_create.ExecuteNonQuery();
+                    schema_create.Dispose();
 
-                MySqlCommand create_schema = new MySqlCommand(script, schema_con);
-                create_schema.ExecuteNonQuery();
-                create_schema.Dispose();
-                schema_con.Close();
+                    MySqlCommand create_schema = new MySqlCommand(script, schema_con);
+                    create_schema.ExecuteNonQuery();
+                    create_schema.Dispose();
+                }
+                catch (MySqlException ex)
+                {
+                    MessageBox.Show(ex.Message);
+                    return;
+                }
+                finally
+                {
+                    schema_con.Close();
+                }
 
                 Hide();
                 superLogin mgv = new superLogin();

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
@@ -275,9 +276,9 @@ namespace syvonix
                         for (int i = 0; i < dt2.Rows.Count; i++)
                         {
 
-                            System.Windows.Controls.CheckBox checkbox = dataGrid1.Columns[0].GetCellContent(dataGrid1.Items[n]) as System.Windows.Controls.CheckBox;
-
-                            if (checkbox.IsChecked == true)
+                            // The tick is read from the row's item, which a row scrolled out of
+                            // view still has, unlike its cell.
+                            if (((Devicelist)dataGrid1.Items[n]).IsSelected == true)
                             {
                                 selectedIndexes[n] = n;
                                 
@@ -477,7 +478,8 @@ namespace syvonix
                 foreach (Devicelist variable in dataGrid1.ItemsSource)
                 {
 
-                    if (variable.IsSelected == true)
+                    // A vehicle with no coordinates yet is left off the map.
+                    if (variable.IsSelected == true && variable.latitude != "" && variable.longitude != "")
                     {
                             this.gMapControl1.MapProvider = GMap.NET.MapProviders.GMapProviders.GoogleMap;
                             this.gMapControl1.MinZoom = 3;
@@ -506,21 +508,25 @@ namespace syvonix
                                 marker[n] = new GMapMarkerImage(point, myIconUri2);
                             }
 
-                            string url = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + variable.latitude + "," + variable.longitude + "&sensor=false";
+                            string url = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + Convert.ToDouble(variable.latitude).ToString(CultureInfo.InvariantCulture) + "," + Convert.ToDouble(variable.longitude).ToString(CultureInfo.InvariantCulture) + "&sensor=false";
                             // Makes one blocking geocode request per ticked vehicle, on the UI
                             // thread.
-                            string result = new System.Net.WebClient().DownloadString(url);
-                            XDocument xmlResult = XDocument.Parse(result);
-
-                            // select first address
-                            foreach (XElement res in xmlResult.Descendants("formatted_address"))
+                            count = "";
+                            try
                             {
-                                // count is a field and is only overwritten when the response has a
-                                // formatted_address; otherwise the text from the previous lookup
-                                // is kept.
-                                count = "Address=" + res.FirstNode;
-                                break;
+                                string result = new System.Net.WebClient().DownloadString(url);
+                                XDocument xmlResult = XDocument.Parse(result);
+
+                                // select first address
+                                foreach (XElement res in xmlResult.Descendants("formatted_address"))
+                                {
+                                    // count is a field, emptied before each lookup, so a response
+                                    // with no formatted_address, or a failed lookup, leaves it empty.
+                                    count = "Address=" + res.FirstNode;
+                                    break;
+                                }
                             }
+                            catch (WebException) { }
      
 
                             marker[n].ToolTipText = "Name:" + variable.assetName + "\r\nDate/Time:" + variable.deviceTime + "\r\nSpeed:" + variable.speedKPH + "\r\nDistance:" + variable.mileAge + "\r\nLocation:" + variable.latitude + "/" + variable.longitude + "\r\n" + count ;
@@ -605,6 +611,9 @@ namespace syvonix
                 foreach (Devicelist variable in dataGrid1.ItemsSource)
                 {
                     variable.IsSelected = true;
+                    // A vehicle with no coordinates yet is left off the map.
+                    if (variable.latitude == "" || variable.longitude == "")
+                        continue;
 
                     this.gMapControl1.MapProvider = GMap.NET.MapProviders.GMapProviders.GoogleMap;
                     this.gMapControl1.MinZoom = 3;
@@ -632,16 +641,21 @@ namespace syvonix
                     }
 
 
-                     string url = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + variable.latitude + "," + variable.longitude + "&sensor=false";
-                    string result = new System.Net.WebClient().DownloadString(url);
-                    XDocument xmlResult = XDocument.Parse(result);
-
-                    // select first address
-                    foreach (XElement res in xmlResult.Descendants("formatted_address"))
+                     string url = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + Convert.ToDouble(variable.latitude).ToString(CultureInfo.InvariantCulture) + "," + Convert.ToDouble(variable.longitude).ToString(CultureInfo.InvariantCulture) + "&sensor=false";
+                    count = "";
+                    try
                     {
-                        count = "Address=" + res.FirstNode;
-                        break;
+                        string result = new System.Net.WebClient().DownloadString(url);
+                        XDocument xmlResult = XDocument.Parse(result);
+
+                        // select first address
+                        foreach (XElement res in xmlResult.Descendants("formatted_address"))
+                        {
+                            count = "Address=" + res.FirstNode;
+                            break;
+                        }
                     }
+                    catch (WebException) { }
 
                      markers[n].ToolTip = new GMapRoundedToolTip(markers[n]);
 
@@ -675,15 +689,22 @@ namespace syvonix
             
         }
 
+        System.Windows.Threading.DispatcherTimer dispatcherTimer1;
+
         /// <summary>
-        /// Starts one more 25-second timer next to the one from the constructor and subscribes the
-        /// marker click handler again. Nothing is redrawn until the next tick.
+        /// Starts one more 25-second timer next to the one from the constructor, in place of the
+        /// one an earlier click started. Nothing is redrawn until the next tick.
         /// </summary>
         private void btnRefresh_Click(object sender, RoutedEventArgs e)
         {
            
+            // Subscribed once: the handler is taken off first, so each marker click toggles once.
+            gMapControl1.OnMarkerClick -= new GMap.NET.WindowsForms.MarkerClick(gMapControl1_OnMarkerClick);
             gMapControl1.OnMarkerClick += new GMap.NET.WindowsForms.MarkerClick(gMapControl1_OnMarkerClick);
-            System.Windows.Threading.DispatcherTimer dispatcherTimer1 = new System.Windows.Threading.DispatcherTimer();
+            // The timer of an earlier click is stopped, so at most one runs beside the constructor's.
+            if (dispatcherTimer1 != null)
+                dispatcherTimer1.Stop();
+            dispatcherTimer1 = new System.Windows.Threading.DispatcherTimer();
             dispatcherTimer1.Tick += new System.EventHandler(dispatcherTimer_Tick);
             dispatcherTimer1.Interval = new TimeSpan(0, 0, 25);
             dispatcherTimer1.Start();
@@ -823,6 +844,9 @@ namespace syvonix
                 foreach (Devicelist variable in dataGrid1.ItemsSource)
                 {
                     variable.IsSelected = true;
+                    // A vehicle with no coordinates yet is left off the map.
+                    if (variable.latitude == "" || variable.longitude == "")
+                        continue;
 
                     this.gMapControl1.MapProvider = GMap.NET.MapProviders.GMapProviders.GoogleMap;
                     this.gMapControl1.MinZoom = 3;
@@ -850,16 +874,21 @@ namespace syvonix
                     }
 
 
-                    string url = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + variable.latitude + "," + variable.longitude + "&sensor=false";
-                    string result = new System.Net.WebClient().DownloadString(url);
-                    XDocument xmlResult = XDocument.Parse(result);
-
-                    // select first address
-                    foreach (XElement res in xmlResult.Descendants("formatted_address"))
+                    string url = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + Convert.ToDouble(variable.latitude).ToString(CultureInfo.InvariantCulture) + "," + Convert.ToDouble(variable.longitude).ToString(CultureInfo.InvariantCulture) + "&sensor=false";
+                    count = "";
+                    try
                     {
-                        count = "Address=" + res.FirstNode;
-                        break;
+                        string result = new System.Net.WebClient().DownloadString(url);
+                        XDocument xmlResult = XDocument.Parse(result);
+
+                        // select first address
+                        foreach (XElement res in xmlResult.Descendants("formatted_address"))
+                        {
+                            count = "Address=" + res.FirstNode;
+                            break;
+                        }
                     }
+                    catch (WebException) { }
 
                     markers[n].ToolTip = new GMapRoundedToolTip(markers[n]);
                     markers[n].ToolTipText = "Name:" + variable.assetName + "\r\nDate/Time:" + variable.deviceTime + "\r\nSpeed:" + variable.speedKPH + "\r\nDistance:" + variable.mileAge + "\r\nLocation:" + variable.latitude + "/" + variable.longitude + "\r\n" + count;

@@ -49,8 +49,6 @@ namespace syvonix
         private void btnLogin_Click(object sender, RoutedEventArgs e)
         {
 
-            System.Diagnostics.Process.Start("C:\\Program Files\\pelviNix\\pelviNix.exe");
-
             string userName1 = txtUserName.Text;
             string password1 = txtPassword.Password;
 
@@ -83,6 +81,10 @@ namespace syvonix
 
 
 
+                            // pelviNix starts once per login, when the details are right; without it
+                            // the program still opens, and the stored data is shown unsynced.
+                            if (System.IO.File.Exists("C:\\Program Files\\pelviNix\\pelviNix.exe"))
+                                System.Diagnostics.Process.Start("C:\\Program Files\\pelviNix\\pelviNix.exe");
                             this.Hide();
                             mainMaster mainmenu = new mainMaster();
                             mainmenu.ShowDialog();

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
+using System.Globalization;
 using System.Net;
 using System.Windows;
 using System.Windows.Controls;
@@ -35,15 +36,16 @@ namespace syvonix
             // With no rows, ItemsSource is never set and the list stays empty.
             if (dt.Rows.Count > 0)
             {
-                // Location is declared outside the row loop, so a row whose reply has no
-                // formatted_address shows the previous row's address.
+                // Location is emptied for each row, so a row whose reply has no
+                // formatted_address shows no address.
                 String Location = "";
                 String connectStatus = "";
                 for (int p = 0; p < dt.Rows.Count; p++)
                 {
+                    Location = "";
                     // Each row makes one blocking geocode request on the calling thread before the
                     // next row is read.
-                    string latlongadd = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + Convert.ToDouble(dt.Rows[p]["latitude"].ToString()) + "," + Convert.ToDouble(dt.Rows[p]["longitude"].ToString()) + "&sensor=false";
+                    string latlongadd = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + Convert.ToDouble(dt.Rows[p]["latitude"].ToString()).ToString(CultureInfo.InvariantCulture) + "," + Convert.ToDouble(dt.Rows[p]["longitude"].ToString()).ToString(CultureInfo.InvariantCulture) + "&sensor=false";
                     string xmlString = new WebClient().DownloadString(latlongadd);
                     System.Xml.Linq.XDocument xmlElm = System.Xml.Linq.XDocument.Parse(xmlString);
                     // Only the first formatted_address is used; the loop breaks after it.

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
@@ -104,6 +105,8 @@ namespace syvonix
                             Latitude = dt1.Rows[j]["latitude"].ToString();
                             Longitude = dt1.Rows[j]["longitude"].ToString();
                             count1 = 0;
+                            // The stop is closed, so the next zero-speed row opens a new one.
+                            start = 0;
                             ts = ((DateTime.Parse(endDeviceTime)) - (DateTime.Parse(startDeviceTime)));
                             totalDuration = Convert.ToString(ts);
                             string totalSec = "";
@@ -118,13 +121,13 @@ namespace syvonix
                                 // The lookup is synchronous on the UI thread, once per listed
                                 // stop. A network or parse failure throws into the catch, and none
                                 // of the stops found so far are shown.
-                                string requestUriString = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + dt1.Rows[j]["latitude"].ToString() + "," + dt1.Rows[j]["longitude"].ToString() + "&sensor=false";
+                                string requestUriString = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + Convert.ToString(dt1.Rows[j]["latitude"], CultureInfo.InvariantCulture) + "," + Convert.ToString(dt1.Rows[j]["longitude"], CultureInfo.InvariantCulture) + "&sensor=false";
                                 string str4 = new WebClient().DownloadString(requestUriString);
 
                                 XDocument document = XDocument.Parse(str4);
+                                Location = "";
                                 // Only the first formatted_address is used. If the response has
-                                // none, Location keeps the previous stop's text, or stays empty
-                                // for the first stop.
+                                // none, Location stays empty.
                                 foreach (XElement element in document.Descendants("formatted_address"))
                                 {
                                     XElement element2 = element;
@@ -148,8 +151,9 @@ namespace syvonix
                         }
                         else if (count1 == 1 && speedKPH == 0)
                         {
-                            // This also runs on the row that opened the stop, where the duration
-                            // is 00:00:00, so only a zero threshold lets that row through.
+                            // This also runs on the row that opened the stop. A stop is listed
+                            // here only on the last row, one still stopped when the window ends;
+                            // otherwise the moving row that ends it lists it once.
                             endDeviceTime = dt1.Rows[j]["deviceTime"].ToString();
                             Latitude = dt1.Rows[j]["latitude"].ToString();
                             Longitude = dt1.Rows[j]["longitude"].ToString();
@@ -157,12 +161,13 @@ namespace syvonix
                             totalDuration = Convert.ToString(ts);
                             string totalSec = "";
                             totalSec = Convert.ToString((Convert.ToDateTime(endDeviceTime).Subtract(Convert.ToDateTime(startDeviceTime))).TotalSeconds);
-                            if (Convert.ToInt32(totalSec) >= Convert.ToInt32(dt1.Rows[j]["minTimeToStoppage"]))
+                            if (j == dt1.Rows.Count - 1 && Convert.ToInt32(totalSec) >= Convert.ToInt32(dt1.Rows[j]["minTimeToStoppage"]))
                             {
-                                string requestUriString = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + dt1.Rows[j]["latitude"].ToString() + "," + dt1.Rows[j]["longitude"].ToString() + "&sensor=false";
+                                string requestUriString = "http://maps.googleapis.com/maps/api/geocode/xml?latlng=" + Convert.ToString(dt1.Rows[j]["latitude"], CultureInfo.InvariantCulture) + "," + Convert.ToString(dt1.Rows[j]["longitude"], CultureInfo.InvariantCulture) + "&sensor=false";
                                 string str4 = new WebClient().DownloadString(requestUriString);
 
                                 XDocument document = XDocument.Parse(str4);
+                                Location = "";
                                 foreach (XElement element in document.Descendants("formatted_address"))
                                 {
                                     XElement element2 = element;

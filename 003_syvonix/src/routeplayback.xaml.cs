@@ -139,6 +139,12 @@ namespace syvonix
             string tpFrom1 = startTime1.ToString("HH:mm:ss");
             string tpTo1 = endTime1.ToString("HH:mm:ss");
 
+            // An empty date picker stops here with a message.
+            if (string.IsNullOrEmpty(dtpFrom.Text) || string.IsNullOrEmpty(dtpTo.Text))
+            {
+                MessageBox.Show("please enter the correct information!");
+                return;
+            }
             DateTime startTime = Convert.ToDateTime(dtpFrom.Text);
             DateTime endTime = Convert.ToDateTime(dtpTo.Text);
             string startDate = startTime.ToString("yyyy-MM-dd");

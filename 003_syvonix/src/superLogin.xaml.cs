@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -166,8 +167,8 @@ namespace syvonix
                                     JObject json = JObject.Parse(resultlogstring);
 
                                     // This reads every asset in the local table, not only those
-                                    // imported above, so each stored asset code must appear as a
-                                    // key holding an array in the response.
+                                    // imported above; a stored asset code the response has no
+                                    // array for is skipped.
                                     DataTable dt = module.SelectAllAssets();
                                     if (dt.Rows.Count > 0)
                                     {
@@ -178,11 +179,11 @@ namespace syvonix
                                             JArray retArr = (JArray)json[assetcode];
                                             List<Device_Log_data> jsonlog = new List<Device_Log_data>();
                                             Device_Log_data item = new Device_Log_data();
-                                            for (int j = 0; j < retArr.Count; j++)
+                                            for (int j = 0; retArr != null && j < retArr.Count; j++)
                                             {
                                                 JObject obj = (JObject)retArr[j];
                                                 //insert device log to DB
-                                                var insertFlag_devicecurrenteventlog = module.insertlog_devicecurrenteventlog(Convert.ToDateTime((string)obj["deviceTime"]), assetcode, Convert.ToDateTime((string)obj["deviceTime"]), Convert.ToDouble((string)obj["latitude"]), Convert.ToDouble((string)obj["longitude"]), Convert.ToDouble((string)obj["speedKPH"]), Convert.ToDouble((string)obj["heading"]), Convert.ToDouble((string)obj["batteryLevel"]), Convert.ToDouble((string)obj["mileAge"]), Convert.ToDateTime(System.DateTime.Now), (string)obj["rawInputs"]);
+                                                var insertFlag_devicecurrenteventlog = module.insertlog_devicecurrenteventlog(Convert.ToDateTime((string)obj["deviceTime"]), assetcode, Convert.ToDateTime((string)obj["deviceTime"]), Convert.ToDouble((string)obj["latitude"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["longitude"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["speedKPH"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["heading"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["batteryLevel"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["mileAge"], CultureInfo.InvariantCulture), Convert.ToDateTime(System.DateTime.Now), (string)obj["rawInputs"]);
                                                 // The current log is updated only when the current
                                                 // event row was inserted; with several entries the
                                                 // last one processed wins.
@@ -190,7 +191,7 @@ namespace syvonix
                                                 {
                                                     var returnFlag_updatecurentlog = module.update_currentlog(assetcode, Convert.ToString((string)obj["deviceTime"]), Convert.ToDateTime(System.DateTime.Now).ToString(), assetName);
                                                 }
-                                                var insertFlag_devicelog = module.insertlog_deviceeventlog(Convert.ToDateTime((string)obj["deviceTime"]), assetcode, Convert.ToDateTime((string)obj["deviceTime"]), Convert.ToDouble((string)obj["latitude"]), Convert.ToDouble((string)obj["longitude"]), Convert.ToDouble((string)obj["speedKPH"]), Convert.ToDouble((string)obj["heading"]), Convert.ToDouble((string)obj["batteryLevel"]), Convert.ToDouble((string)obj["mileAge"]), rawInputs, Convert.ToDateTime(System.DateTime.Now), (string)obj["rawInputs"]);
+                                                var insertFlag_devicelog = module.insertlog_deviceeventlog(Convert.ToDateTime((string)obj["deviceTime"]), assetcode, Convert.ToDateTime((string)obj["deviceTime"]), Convert.ToDouble((string)obj["latitude"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["longitude"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["speedKPH"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["heading"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["batteryLevel"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["mileAge"], CultureInfo.InvariantCulture), rawInputs, Convert.ToDateTime(System.DateTime.Now), (string)obj["rawInputs"]);
                                             }
                                         }
                                         // The window is hidden only when at least one local asset
@@ -223,7 +224,7 @@ namespace syvonix
                     }
                     catch (Exception ex) { throw ex; }
                 }
-                catch { }
+                catch (Exception ex) { MessageBox.Show(ex.Message); }
 
             });
         }

@@ -38,18 +38,22 @@ namespace syvonix.Tests
             foreach (string table in Suite.Column("SHOW TABLES;"))
                 Suite.Execute("DELETE FROM " + table + ";");
             DateTime reading = Suite.Today.AddHours(6);
-            using (TrackingService service = new TrackingService(Suite.Account("DEMO-KEY-0001",
-                Suite.Asset("1011", "Truck 101", reading.AddHours(-1), reading), Suite.Asset("2022", "Van 202", reading))))
+            // A password with form characters, and a current-log row of another device that shares a name.
+            JObject account = Suite.Account("DEMO-KEY-0001",
+                Suite.Asset("1011", "Truck 101", reading.AddHours(-1), reading), Suite.Asset("2022", "Van 202", reading));
+            account["accounts"][0]["passCode"] = "demo&1+2=3";
+            Suite.Execute("INSERT INTO db_currentlog(assetCode,deviceTime,updatelogTime,assetName) VALUES(@p0,@p1,@p1,@p2);", "5055", "New", "Truck 101");
+            using (TrackingService service = new TrackingService(account))
             {
                 globalClass.apiUrl = service.Url;
                 globalClass.userName = "demo";
-                globalClass.password1 = "demo123";
+                globalClass.password1 = "demo&1+2=3";
                 globalClass.hostName = "DEMO-PC";
                 globalClass.apiKey = "DEMO-KEY-0001";
                 getData gdata = new getData();
 
                 Assert.Equal("1002", (string)JObject.Parse(gdata.check_valid_key())["success"]);
-                Assert.True(module.insertprofileAccount("demo", "demo123", "DEMO-PC", "DEMO-KEY-0001", reading, reading));
+                Assert.True(module.insertprofileAccount("demo", "demo&1+2=3", "DEMO-PC", "DEMO-KEY-0001", reading, reading));
                 foreach (JObject asset in (JArray)JObject.Parse(gdata.Get_All_asset())["data"])
                 {
                     string code = (string)asset["assetCode"], name = (string)asset["assetName"];
@@ -80,6 +84,7 @@ namespace syvonix.Tests
             Assert.All(devices.Rows.Cast<DataRow>(), r => Assert.Equal(reading, (DateTime)r["deviceTime"]));
             Assert.Equal(new[] { "1", "1" }, Suite.Column("SELECT count(*) FROM log_deviceeventlog GROUP BY assetCode;"));
             Assert.Equal(reading.ToString("yyyy-MM-dd HH:mm:ss"), Suite.Column("SELECT deviceTime FROM db_currentlog WHERE assetCode=@p0;", "1011").Single());
+            Assert.Equal("New", Suite.Column("SELECT deviceTime FROM db_currentlog WHERE assetCode=@p0;", "5055").Single());
         }
 
         [Fact]
@@ -132,6 +137,20 @@ namespace syvonix.Tests
         }
 
         [Fact]
+        public void Trip_report_returns_each_reading_of_the_window_in_time_order()
+        {
+            DateTime day = Suite.Today.AddDays(-1);
+            Event("1011", day.AddHours(10));
+            Event("1011", day.AddHours(9));
+            Event("2022", day.AddHours(9.5));
+            Event("1011", day.AddHours(12));
+            string from = day.ToString("yyyy-MM-dd") + " 08:00:00", to = day.ToString("yyyy-MM-dd") + " 11:00:00";
+
+            Assert.Equal(new[] { "1011", "2022", "1011" }, module.GetTripReportsByDate(0, to, from).Rows.Cast<DataRow>().Select(r => (string)r["assetCode"]));
+            Assert.Equal(new[] { day.AddHours(9), day.AddHours(10) }, module.GetTripReportsByDatebyDeviceID(0, "1011", to, from).Rows.Cast<DataRow>().Select(r => (DateTime)r["deviceTime"]));
+        }
+
+        [Fact]
         public void Battery_AC_and_ignition_reports_each_read_their_own_input_flag()
         {
             DateTime day = Suite.Today.AddDays(-1);
@@ -155,6 +174,7 @@ namespace syvonix.Tests
         {
             Suite.Execute("INSERT INTO db_accountasset(assetName,assetCode,status) VALUES(@p0,@p1,@p2);", "Car 404", "CAR404", "INACTIVE");
             Assert.Equal(new[] { "1011", "2022" }, Codes(module.selectAsset(0)));
+            Assert.Equal(3, new connection.getconnection().getDBInteger("SELECT count(*) FROM db_accountasset;", new MySql.Data.MySqlClient.MySqlCommand()));
         }
     }
 }

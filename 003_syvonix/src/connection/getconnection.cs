@@ -79,12 +79,8 @@ namespace connection
                 cmd.CommandType = System.Data.CommandType.Text;
                 cmd.CommandText = spName;
                 cmd.Connection = con;
-                var returnValue = new MySqlParameter("@returnIntValue", MySqlDbType.Int32);
-                returnValue.Direction = System.Data.ParameterDirection.ReturnValue;
-                cmd.Parameters.Add(returnValue);
-                cmd.ExecuteNonQuery();
-                // The value read back is the return-value parameter added above, not a result row.
-                returnDBIntValue = Convert.ToInt32(cmd.Parameters["@returnIntValue"].Value);
+                // A text command has no return value, so the first cell of the result is the integer.
+                returnDBIntValue = Convert.ToInt32(cmd.ExecuteScalar());
                 cmd.Dispose();
                 return returnDBIntValue;
             }
@@ -101,8 +97,8 @@ namespace connection
                 cmd.CommandType = System.Data.CommandType.Text;
                 cmd.Connection = con;
                 cmd.CommandText = spName;
-                // The reader is never read. True is returned whenever the connection was opened.
-                cmd.ExecuteReader();
+                // The reader is closed unread. True is returned whenever the connection was opened.
+                cmd.ExecuteReader().Close();
                 cmd.Dispose();
                 return true;
 
@@ -110,8 +106,8 @@ namespace connection
             else return false;
         }
         /// <summary>
-        /// Returns the first cell of the first row plus one; a stored 41 gives 42. On failure or an
-        /// unopened connection, the previous value is returned without the +1.
+        /// Returns the first cell of the first row plus one; a stored 41 gives 42, and no value gives
+        /// 1. A failed query throws; on an unopened connection the previous value is returned.
         /// </summary>
         public int fatchdatavalue(string spName, MySqlCommand cmd)
         {
@@ -126,12 +122,13 @@ namespace connection
                     MySqlDataAdapter da = new MySqlDataAdapter(cmd);
                     ds = new System.Data.DataSet();
                     da.Fill(ds);
-                    a = Convert.ToInt32(ds.Tables[0].Rows[0][0]);
+                    // An empty table, or a null first value, counts from zero.
+                    a = ds.Tables[0].Rows.Count == 0 || ds.Tables[0].Rows[0][0] == DBNull.Value ? 0 : Convert.ToInt32(ds.Tables[0].Rows[0][0]);
                     return a + 1;
                 }
                 catch (Exception es)
                 {
-                    return a;
+                    throw;
                 }
             }
             else

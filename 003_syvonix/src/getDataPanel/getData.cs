@@ -37,8 +37,8 @@ namespace getDataPanel
 
             assetCode = assetCode.TrimEnd(',');
             ASCIIEncoding encoding1 = new ASCIIEncoding();
-            string postData1 = "userName=" + syvonix.globalClass.userName + "&passCode=" + syvonix.globalClass.password1 + "&apiKey=" +
-               syvonix.globalClass.apiKey + "&assetCode=" + assetCode + "&action=getlivedata";
+            string postData1 = "userName=" + Uri.EscapeDataString(syvonix.globalClass.userName) + "&passCode=" + Uri.EscapeDataString(syvonix.globalClass.password1) + "&apiKey=" +
+               Uri.EscapeDataString(syvonix.globalClass.apiKey) + "&assetCode=" + Uri.EscapeDataString(assetCode) + "&action=getlivedata";
             byte[] data1 = encoding1.GetBytes(postData1);
 
             string uri = syvonix.globalClass.apiUrl;
@@ -83,8 +83,8 @@ namespace getDataPanel
         {
 
             ASCIIEncoding encoding1 = new ASCIIEncoding();
-            string postData1 = "hostName=" + syvonix.globalClass.hostName + "&userName=" + syvonix.globalClass.userName + "&passCode=" + syvonix.globalClass.password1 + "&apiKey=" +
-               syvonix.globalClass.apiKey + "&action=validatehost";
+            string postData1 = "hostName=" + Uri.EscapeDataString(syvonix.globalClass.hostName) + "&userName=" + Uri.EscapeDataString(syvonix.globalClass.userName) + "&passCode=" + Uri.EscapeDataString(syvonix.globalClass.password1) + "&apiKey=" +
+               Uri.EscapeDataString(syvonix.globalClass.apiKey) + "&action=validatehost";
             byte[] data1 = encoding1.GetBytes(postData1);
 
             string uri = syvonix.globalClass.apiUrl;
@@ -162,8 +162,8 @@ namespace getDataPanel
         {
 
             ASCIIEncoding encoding1 = new ASCIIEncoding();
-            string postData1 = "userName=" + syvonix.globalClass.userName + "&passCode=" + syvonix.globalClass.password1 + "&apiKey=" +
-               syvonix.globalClass.apiKey + "&action=getallasset";
+            string postData1 = "userName=" + Uri.EscapeDataString(syvonix.globalClass.userName) + "&passCode=" + Uri.EscapeDataString(syvonix.globalClass.password1) + "&apiKey=" +
+               Uri.EscapeDataString(syvonix.globalClass.apiKey) + "&action=getallasset";
             byte[] data1 = encoding1.GetBytes(postData1);
 
             string uri = syvonix.globalClass.apiUrl;

@@ -32,7 +32,7 @@ namespace module1Panel
             }
             catch
             {
-                return dt;
+                return new DataTable();
             }
             finally
             {
@@ -53,7 +53,7 @@ namespace module1Panel
             }
             catch
             {
-                return dt;
+                return new DataTable();
             }
             finally
             {
@@ -461,7 +461,7 @@ namespace module1Panel
                 cmd.Parameters.Add("@userID", MySqlDbType.Int32).Value = userID;
                 cmd.Parameters.Add("@fromdate", MySqlDbType.VarChar, 100).Value = fromdate;
                 cmd.Parameters.Add("@todate", MySqlDbType.VarChar, 100).Value = todate;
-                dt = con.getDBDatatable("SELECT l.logID, l.logTime, l.deviceTime, l.latitude, l.latitudePole, l.longitude, l.longitudePole, max(l.speedKPH) as speedKPH, l.heading, l.batteryLevel, max(l.mileAge) as mileAge,ad.minTimeToStoppage,aa.assetCode, aa.assetName, aa.assetID,l.displayName,aa.status From log_DeviceEventLog as l, db_AccountAsset as aa,  accountdevice as ad  where l.assetCode=aa.assetCode  && aa.status='Active' &&   l.assetCode=ad.assetCode  && l.deviceTime <= @todate &&  l.deviceTime >= @fromdate order by l.deviceTime Asc;", cmd);
+                dt = con.getDBDatatable("SELECT l.logID, l.logTime, l.deviceTime, l.latitude, l.latitudePole, l.longitude, l.longitudePole, l.speedKPH, l.heading, l.batteryLevel, l.mileAge,ad.minTimeToStoppage,aa.assetCode, aa.assetName, aa.assetID,l.displayName,aa.status From log_DeviceEventLog as l, db_AccountAsset as aa,  accountdevice as ad  where l.assetCode=aa.assetCode  && aa.status='Active' &&   l.assetCode=ad.assetCode  && l.deviceTime <= @todate &&  l.deviceTime >= @fromdate order by l.deviceTime Asc;", cmd);
                 return dt;
             }
             catch
@@ -482,7 +482,7 @@ namespace module1Panel
                 cmd.Parameters.Add("@deviceID", MySqlDbType.VarChar, 100).Value = assetCode;
                 cmd.Parameters.Add("@fromdate", MySqlDbType.VarChar, 100).Value = fromdate;
                 cmd.Parameters.Add("@todate", MySqlDbType.VarChar, 100).Value = todate;
-                dt = con.getDBDatatable("SELECT l.logID, l.logTime, l.deviceTime, l.latitude, l.latitudePole, l.longitude, l.longitudePole, max(l.speedKPH) as speedKPH, l.heading, l.batteryLevel, max(l.mileAge) as mileAge,ad.minTimeToStoppage,aa.assetCode, aa.assetName, aa.assetID,l.displayName,aa.status From log_DeviceEventLog as l, db_AccountAsset as aa,  accountdevice as ad  where l.assetCode=aa.assetCode  and aa.status='Active' and   l.assetCode=ad.assetCode  and l.deviceTime <= @todate and  l.deviceTime >= @fromdate and l.assetCode=@deviceID order by l.deviceTime Asc;", cmd);
+                dt = con.getDBDatatable("SELECT l.logID, l.logTime, l.deviceTime, l.latitude, l.latitudePole, l.longitude, l.longitudePole, l.speedKPH, l.heading, l.batteryLevel, l.mileAge,ad.minTimeToStoppage,aa.assetCode, aa.assetName, aa.assetID,l.displayName,aa.status From log_DeviceEventLog as l, db_AccountAsset as aa,  accountdevice as ad  where l.assetCode=aa.assetCode  and aa.status='Active' and   l.assetCode=ad.assetCode  and l.deviceTime <= @todate and  l.deviceTime >= @fromdate and l.assetCode=@deviceID order by l.deviceTime Asc;", cmd);
                 return dt;
             }
             catch
@@ -905,7 +905,7 @@ namespace module1Panel
                 cmd.Parameters.Add("@deviceTime", MySqlDbType.VarChar, 45).Value = deviceTime;
                 cmd.Parameters.Add("@updatelogTime", MySqlDbType.VarChar, 100).Value = updatelogTime;
                 cmd.Parameters.Add("@assetName", MySqlDbType.VarChar, 100).Value = assetName;
-                flag = con.getDBBool("update db_currentlog set assetCode=@assetCode, deviceTime=@deviceTime,updatelogTime=@updatelogTime,assetName=@assetName where assetCode=@assetCode or assetName=@assetName;", cmd);
+                flag = con.getDBBool("update db_currentlog set assetCode=@assetCode, deviceTime=@deviceTime,updatelogTime=@updatelogTime,assetName=@assetName where assetCode=@assetCode;", cmd);
                 return flag;
             }
             catch (Exception ex)
