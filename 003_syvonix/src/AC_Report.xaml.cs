@@ -90,6 +90,12 @@ namespace syvonix
             acReport.Clear();
             Grd_AC_Report.ItemsSource = null;
 
+            // An empty date picker stops here with a message.
+            if (string.IsNullOrEmpty(dtpFrom.Text))
+            {
+                System.Windows.MessageBox.Show("please enter the correct information!");
+                return;
+            }
             // The round trip through "yyyy-MM-dd" drops the time of day picked in dtpFrom.
             DateTime fDate = Convert.ToDateTime(Convert.ToDateTime(dtpFrom.Text).ToString("yyyy-MM-dd"));
             string day = fDate.ToString("yyyy-MM-dd");

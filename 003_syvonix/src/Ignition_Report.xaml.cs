@@ -84,8 +84,13 @@ namespace syvoNix
             IgnReport.Clear();
 
             Grd_Ign_Report.ItemsSource = null;
-            // The time of day is dropped by formatting to a date string and parsing it back. An
-            // empty picker text makes Convert.ToDateTime throw FormatException.
+            // An empty date picker stops here with a message.
+            if (string.IsNullOrEmpty(dtpFrom.Text))
+            {
+                System.Windows.MessageBox.Show("please enter the correct information!");
+                return;
+            }
+            // The time of day is dropped by formatting to a date string and parsing it back.
             DateTime date_from = Convert.ToDateTime(Convert.ToDateTime(dtpFrom.Text).ToString("yyyy-MM-dd"));
             string date_from_ = date_from.ToString("yyyy-MM-dd");
 

@@ -67,6 +67,12 @@ namespace syvonix
             string f_time = date_time.ToString("HH:mm:ss");
             string t_time = date_time1.ToString("HH:mm:ss");
 
+            // An empty date picker stops here with a message.
+            if (string.IsNullOrEmpty(dtpFrom.Text))
+            {
+                System.Windows.MessageBox.Show("please enter the correct information!");
+                return;
+            }
             DateTime date1 = Convert.ToDateTime(dtpFrom.Text);
             string from = date1.ToString("yyyy-MM-dd");
 

@@ -78,6 +78,12 @@ namespace syvoNix
             String fromTime = d1.ToString("HH:mm:ss");
             String toTime = d2.ToString("HH:mm:ss");
 
+            // An empty date picker stops here with a message.
+            if (string.IsNullOrEmpty(dtpFrom.Text))
+            {
+                System.Windows.MessageBox.Show("please enter the correct information!");
+                return;
+            }
             DateTime dateFrom = Convert.ToDateTime(dtpFrom.Text);
             DateTime d3 = dateFrom.AddDays(+1);
             String fromDate = dateFrom.ToString("yyyy-MM-dd");
