@@ -6,8 +6,7 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 case "${1:-}" in
-  pelviNix) project=001_connection ;;
-  fenriTra) project=002_connection ;;
+  pelviNix|fenriTra) ;;
   *) echo "usage: bash start-worker.sh pelviNix|fenriTra" >&2; exit 2 ;;
 esac
 dotnet build syvonix.sln -nologo -v q
@@ -21,4 +20,4 @@ trap 'kill $service' EXIT
 sleep 2
 cd run
 SYVONIX_API_URL=http://127.0.0.1:8085/apiKeyfunctions.php SYVONIX_PING_HOST=127.0.0.1 \
-  xvfb-run -a mono "../$project/bin/Debug/net48/$1.exe"
+  xvfb-run -a mono "../$1/bin/Debug/net48/$1.exe"

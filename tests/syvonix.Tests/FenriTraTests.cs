@@ -54,7 +54,7 @@ namespace syvonix.Tests
                 Suite.Asset("2022", "Van 202", today.AddDays(-1).AddHours(10), today.AddDays(-1).AddHours(11), today.AddHours(8)));
             account["accounts"][0]["passCode"] = "demo&1+2=3";
             using (TrackingService service = new TrackingService(account))
-            using (Worker worker = new Worker("002_connection", "fenriTra", service, display))
+            using (Worker worker = new Worker("fenriTra", service, display))
             {
                 Suite.WaitFor(() => Reached(today), "db_olddatalog to reach yesterday's table");
 
@@ -79,7 +79,7 @@ namespace syvonix.Tests
             using (TrackingService service = new TrackingService(Suite.Account("DEMO-KEY-0001",
                 Suite.Asset("1011", "Truck 101", today.AddDays(-5).AddHours(8), today.AddHours(7)),
                 Suite.Asset("2022", "Van 202"))))
-            using (Worker worker = new Worker("002_connection", "fenriTra", service, display))
+            using (Worker worker = new Worker("fenriTra", service, display))
             {
                 Suite.WaitFor(() => Reached(today), "db_olddatalog to pass the days without data");
                 Assert.DoesNotContain(Suite.Column("SHOW TABLES;"), t => t.StartsWith("pelbetia_archived"));
@@ -94,7 +94,7 @@ namespace syvonix.Tests
             Suite.Execute("INSERT INTO " + Table(today) + "(logTime, assetCode, deviceTime, assetName) VALUES(@p0, @p1, @p0, @p2);", yesterday.AddHours(8), "1011", "Truck 101");
             using (TrackingService service = new TrackingService(Suite.Account("DEMO-KEY-0001",
                 Suite.Asset("1011", "Truck 101", yesterday.AddHours(8), yesterday.AddHours(18), today.AddHours(7)))))
-            using (Worker worker = new Worker("002_connection", "fenriTra", service, display))
+            using (Worker worker = new Worker("fenriTra", service, display))
             {
                 Suite.WaitFor(() => Reached(today), "the redone day");
                 Assert.Contains("success1", worker.Log);

@@ -35,7 +35,7 @@ namespace syvonix.Tests
                 Suite.Asset("3033", "Bus 303", fresh));
             account["accounts"][0]["passCode"] = "demo&1+2=3";
             using (TrackingService service = new TrackingService(account))
-            using (Worker worker = new Worker("001_connection", "pelviNix", service, display, "de_DE.UTF-8"))
+            using (Worker worker = new Worker("pelviNix", service, display, "de_DE.UTF-8"))
             {
                 Suite.WaitFor(() => Suite.Query("SELECT * FROM log_deviceeventlog WHERE assetCode=@p0;", "3033").Rows.Count == 1, "the new asset's reading");
 
@@ -60,7 +60,7 @@ namespace syvonix.Tests
             Suite.FreshDatabase();
             string before = Suite.Snapshot();
             using (TrackingService service = new TrackingService(Suite.Account("ANOTHER-KEY", Suite.Asset("1011", "Truck 101", Suite.Today))))
-            using (Worker worker = new Worker("001_connection", "pelviNix", service, display))
+            using (Worker worker = new Worker("pelviNix", service, display))
             {
                 Suite.WaitFor(() => service.Answered.Contains("validatehost 1003"), "the refused key");
                 System.Threading.Thread.Sleep(2000);
@@ -71,7 +71,7 @@ namespace syvonix.Tests
             Suite.Execute("UPDATE db_profileaccount SET status=@p0;", "INACTIVE");
             before = Suite.Snapshot();
             using (TrackingService service = new TrackingService(Suite.Account("DEMO-KEY-0001", Suite.Asset("1011", "Truck 101", Suite.Today))))
-            using (Worker worker = new Worker("001_connection", "pelviNix", service, display))
+            using (Worker worker = new Worker("pelviNix", service, display))
             {
                 Suite.WaitFor(() => worker.Log.Contains("success"), "the worker to read the profile");
                 System.Threading.Thread.Sleep(2000);

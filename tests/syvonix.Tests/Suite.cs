@@ -187,9 +187,9 @@ namespace syvonix.Tests
         private readonly Process process;
         private readonly string folder = Suite.NewFolder();
 
-        public Worker(string project, string name, TrackingService service, Display display, string language = "C")
+        public Worker(string name, TrackingService service, Display display, string language = "C")
         {
-            string program = Path.Combine(Suite.Root, project, "bin", Suite.Configuration, "net48", name + ".exe");
+            string program = Path.Combine(Suite.Root, name, "bin", Suite.Configuration, "net48", name + ".exe");
             process = Suite.Start(program, "", folder, new Dictionary<string, string> {
                 { "SYVONIX_API_URL", service.Url }, { "SYVONIX_PING_HOST", "127.0.0.1" }, { "DISPLAY", display.Name }, { "LANG", language } });
             process.OutputDataReceived += (sender, e) => { };
