@@ -24,18 +24,17 @@ namespace pelviNix
     {
       // Detaches from any console, so later Console output and ReadLine calls have no visible
       // terminal.
-      Program.FreeConsole();
-      Program.bw.WorkerReportsProgress = true;
-      Program.bw.WorkerSupportsCancellation = true;
-      Program.bw.ProgressChanged += new ProgressChangedEventHandler(Program.bw_ProgressChanged);
-      Program.bw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(Program.bw_RunWorkerCompleted);
-      Program.bw.DoWork += new DoWorkEventHandler(Program.bw_DoWork);
+      FreeConsole();
+      bw.WorkerReportsProgress = true;
+      bw.WorkerSupportsCancellation = true;
+      bw.ProgressChanged += new ProgressChangedEventHandler(bw_ProgressChanged);
+      bw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bw_RunWorkerCompleted);
+      bw.DoWork += new DoWorkEventHandler(bw_DoWork);
       // Always true on first start, so the worker runs exactly once per process.
-      if (!Program.bw.IsBusy)
+      if (!bw.IsBusy)
       {
-        string message = "start";
-        Program.LogFileWrite(message);
-        Program.bw.RunWorkerAsync();
+        LogFileWrite("start");
+        bw.RunWorkerAsync();
         // Short pause so the worker starts before the message loop begins.
         Thread.Sleep(1000);
       }
@@ -46,22 +45,20 @@ namespace pelviNix
 
     public static void bw_DoWork(object sender, DoWorkEventArgs e)
     {
-      Program.bw = sender as BackgroundWorker;
-      string message = "";
-      string message2 = "success";
-      Program.LogFileWrite(message2);
+      bw = sender as BackgroundWorker;
+      LogFileWrite("success");
       Application.DoEvents();
-      DataTable dataTable = module1Panel.module1.loginUser1();
+      DataTable profile = module1Panel.module1.loginUser1();
       // With no credential row the worker ends silently, logging nothing beyond "success".
-      if (dataTable.Rows.Count > 0)
+      if (profile.Rows.Count > 0)
       {
-        syvonix.globalClass.apiKey = dataTable.Rows[0]["apiKey"].ToString();
-        syvonix.globalClass.userName = dataTable.Rows[0]["userName"].ToString();
-        syvonix.globalClass.password1 = dataTable.Rows[0]["password"].ToString();
-        syvonix.globalClass.hostName = dataTable.Rows[0]["host_Name"].ToString();
+        syvonix.globalClass.apiKey = profile.Rows[0]["apiKey"].ToString();
+        syvonix.globalClass.userName = profile.Rows[0]["userName"].ToString();
+        syvonix.globalClass.password1 = profile.Rows[0]["password"].ToString();
+        syvonix.globalClass.hostName = profile.Rows[0]["host_Name"].ToString();
         // Throws FormatException if profileID is not an integer string; this sits outside the try,
         // so the error is logged when the worker completes.
-        syvonix.globalClass.userID = Convert.ToInt32(dataTable.Rows[0]["profileID"].ToString());
+        syvonix.globalClass.userID = Convert.ToInt32(profile.Rows[0]["profileID"].ToString());
         try
         {
           // Reachability probe to the ping host with a 40-second timeout; a ping failure throws
@@ -71,16 +68,14 @@ namespace pelviNix
             string checkValidKey = getDataPanel.getData.check_valid_key();
             // Only the service code "1002" counts as a valid key; any other value skips all
             // copying and waits on console input.
-            if (JsonConvert.DeserializeObject<Program.result>(checkValidKey).success == "1002")
+            if (JsonConvert.DeserializeObject<result>(checkValidKey).success == "1002")
             {
-              message = "success1";
-              Program.LogFileWrite(message);
-              string source = getDataPanel.getData.Get_All_asset();
-              Program.total_Asset total_Asset = JsonConvert.DeserializeObject<Program.total_Asset>(source);
+              LogFileWrite("success1");
+              string assetJson = getDataPanel.getData.Get_All_asset();
+              total_Asset total_Asset = JsonConvert.DeserializeObject<total_Asset>(assetJson);
               for (int index = 0; index < total_Asset.data.Count; ++index)
               {
-                message = "success2";
-                Program.LogFileWrite(message);
+                LogFileWrite("success2");
                 // Device, current-log and old-log rows are touched only when the asset update
                 // reports true.
                 if (module1Panel.module1.updateAsset(total_Asset.data[index].assetName, total_Asset.data[index].assetCode))
@@ -92,38 +87,37 @@ namespace pelviNix
                   module1Panel.module1.update_olddatalog(total_Asset.data[index].assetCode, total_Asset.data[index].assetName);
                 }
               }
-              string str = getDataPanel.getData.Get_Devicecurrenteventlog();
+              string liveLogJson = getDataPanel.getData.Get_Devicecurrenteventlog();
               string assetName = "";
               string assetCode = "";
-              JObject jobject = JObject.Parse(str);
-              DataTable dataTable1 = module1Panel.module1.SelectAllAssets();
-              if (dataTable1.Rows.Count > 0)
+              JObject liveLog = JObject.Parse(liveLogJson);
+              DataTable assets = module1Panel.module1.SelectAllAssets();
+              if (assets.Rows.Count > 0)
               {
-                for (int index = 0; index < dataTable1.Rows.Count; ++index)
+                for (int index = 0; index < assets.Rows.Count; ++index)
                 {
-                  assetCode = dataTable1.Rows[index]["assetCode"].ToString();
-                  assetName = dataTable1.Rows[index]["assetName"].ToString();
+                  assetCode = assets.Rows[index]["assetCode"].ToString();
+                  assetName = assets.Rows[index]["assetName"].ToString();
                   // An asset with no event-log row yet has no stored time, so each reading is new.
                   DataTable lastEvent = module1Panel.module1.Selectdeviceeventlog(assetCode);
-                  string str1 = lastEvent.Rows.Count > 0 ? lastEvent.Rows[0]["deviceTime"].ToString() : "";
+                  string lastDeviceTime = lastEvent.Rows.Count > 0 ? lastEvent.Rows[0]["deviceTime"].ToString() : "";
                   // An asset code the response has no array for is skipped.
-                  JArray jarray = (JArray) jobject[assetCode];
-                  if (jarray == null)
+                  JArray readings = (JArray) liveLog[assetCode];
+                  if (readings == null)
                     continue;
-                  for (int index1 = 0; index1 < jarray.Count; ++index1)
+                  for (int index1 = 0; index1 < readings.Count; ++index1)
                   {
-                    JObject jobject1 = (JObject) jarray[index1];
-                    message = "success3";
-                    Program.LogFileWrite(message);
+                    JObject reading = (JObject) readings[index1];
+                    LogFileWrite("success3");
                     // Formatted with the machine's current culture so it compares against the
                     // stored time string produced the same way.
-                    string str2 = Convert.ToDateTime((string) jobject1["deviceTime"]).ToString();
-                    if (module1Panel.module1.updatelog_devicecurrenteventlog(Convert.ToDateTime((string) jobject1["deviceTime"]), assetCode, Convert.ToDateTime((string) jobject1["deviceTime"]), Convert.ToDouble((string) jobject1["latitude"], CultureInfo.InvariantCulture), Convert.ToDouble((string) jobject1["longitude"], CultureInfo.InvariantCulture), Convert.ToDouble((string) jobject1["speedKPH"], CultureInfo.InvariantCulture), Convert.ToDouble((string) jobject1["heading"], CultureInfo.InvariantCulture), Convert.ToDouble((string) jobject1["batteryLevel"], CultureInfo.InvariantCulture), Convert.ToDouble((string) jobject1["mileAge"], CultureInfo.InvariantCulture), Convert.ToDateTime(DateTime.Now), (string) jobject1["rawInputs"]))
-                      module1Panel.module1.update_currentlog(assetCode, Convert.ToString((string) jobject1["deviceTime"]), Convert.ToDateTime(DateTime.Now).ToString(), assetName);
+                    string deviceTime = Convert.ToDateTime((string) reading["deviceTime"]).ToString();
+                    if (module1Panel.module1.updatelog_devicecurrenteventlog(Convert.ToDateTime((string) reading["deviceTime"]), assetCode, Convert.ToDateTime((string) reading["deviceTime"]), Convert.ToDouble((string) reading["latitude"], CultureInfo.InvariantCulture), Convert.ToDouble((string) reading["longitude"], CultureInfo.InvariantCulture), Convert.ToDouble((string) reading["speedKPH"], CultureInfo.InvariantCulture), Convert.ToDouble((string) reading["heading"], CultureInfo.InvariantCulture), Convert.ToDouble((string) reading["batteryLevel"], CultureInfo.InvariantCulture), Convert.ToDouble((string) reading["mileAge"], CultureInfo.InvariantCulture), DateTime.Now, (string) reading["rawInputs"]))
+                      module1Panel.module1.update_currentlog(assetCode, (string) reading["deviceTime"], DateTime.Now.ToString(), assetName);
                     // A reading is appended to the event log only when its time differs from the
                     // stored latest one, so re-fetching the same position adds no duplicate row.
-                    if (str2 != str1)
-                      module1Panel.module1.insertlog_deviceeventlog(Convert.ToDateTime((string) jobject1["deviceTime"]), assetCode, Convert.ToDateTime((string) jobject1["deviceTime"]), Convert.ToDouble((string) jobject1["latitude"], CultureInfo.InvariantCulture), Convert.ToDouble((string) jobject1["longitude"], CultureInfo.InvariantCulture), Convert.ToDouble((string) jobject1["speedKPH"], CultureInfo.InvariantCulture), Convert.ToDouble((string) jobject1["heading"], CultureInfo.InvariantCulture), Convert.ToDouble((string) jobject1["batteryLevel"], CultureInfo.InvariantCulture), Convert.ToDouble((string) jobject1["mileAge"], CultureInfo.InvariantCulture), "", Convert.ToDateTime(DateTime.Now), (string) jobject1["rawInputs"]);
+                    if (deviceTime != lastDeviceTime)
+                      module1Panel.module1.insertlog_deviceeventlog(Convert.ToDateTime((string) reading["deviceTime"]), assetCode, Convert.ToDateTime((string) reading["deviceTime"]), Convert.ToDouble((string) reading["latitude"], CultureInfo.InvariantCulture), Convert.ToDouble((string) reading["longitude"], CultureInfo.InvariantCulture), Convert.ToDouble((string) reading["speedKPH"], CultureInfo.InvariantCulture), Convert.ToDouble((string) reading["heading"], CultureInfo.InvariantCulture), Convert.ToDouble((string) reading["batteryLevel"], CultureInfo.InvariantCulture), Convert.ToDouble((string) reading["mileAge"], CultureInfo.InvariantCulture), "", DateTime.Now, (string) reading["rawInputs"]);
                   }
                 }
               }
@@ -146,7 +140,7 @@ namespace pelviNix
         {
           // Only the message is kept; the stack trace is lost and the worker then finishes
           // normally.
-          Program.LogFileWrite(ex.Message);
+          LogFileWrite(ex.Message);
         }
       }
     }
@@ -154,7 +148,7 @@ namespace pelviNix
     private static void bw_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
     {
       if (e.Error != null)
-        Program.LogFileWrite(e.Error.Message);
+        LogFileWrite(e.Error.Message);
     }
 
     private static void bw_ProgressChanged(object sender, ProgressChangedEventArgs e)
@@ -167,21 +161,21 @@ namespace pelviNix
     /// </summary>
     public static void LogFileWrite(string message)
     {
-      FileStream fileStream = (FileStream) null;
-      StreamWriter streamWriter = (StreamWriter) null;
+      FileStream fileStream = null;
+      StreamWriter streamWriter = null;
       try
       {
-        string logFilename = "C:\\LogError\\";
-        string path = logFilename + "ProgramLog-" + DateTime.Today.ToString("yyyyMMdd") + ".txt";
+        string logFolder = "C:\\LogError\\";
+        string path = logFolder + "ProgramLog-" + DateTime.Today.ToString("yyyyMMdd") + ".txt";
         // Never true, since the path always has a fixed prefix.
         if (path.Equals(""))
           return;
         FileInfo fileInfo = new FileInfo(path);
-        DirectoryInfo directoryInfo1 = new DirectoryInfo(fileInfo.DirectoryName);
-        if (!directoryInfo1.Exists)
-          directoryInfo1.Create();
+        DirectoryInfo logDirInfo = new DirectoryInfo(fileInfo.DirectoryName);
+        if (!logDirInfo.Exists)
+          logDirInfo.Create();
         fileStream = !fileInfo.Exists ? fileInfo.Create() : new FileStream(path, FileMode.Append);
-        streamWriter = new StreamWriter((Stream) fileStream);
+        streamWriter = new StreamWriter(fileStream);
         streamWriter.WriteLine(message);
       }
       finally
@@ -242,7 +236,7 @@ namespace pelviNix
     {
       public string message { get; set; }
 
-      public List<Program.Account_Asset> data { get; set; }
+      public List<Account_Asset> data { get; set; }
     }
 
     /// <summary>
