@@ -120,8 +120,7 @@ namespace fenriTra
 
             if (!bw.IsBusy)
             {
-                string lo = "start";
-                LogFileWrite(lo);
+                LogFileWrite("start");
                 bw.RunWorkerAsync();
                 Thread.Sleep(1000);
             }
@@ -155,16 +154,10 @@ namespace fenriTra
                         byte[] bytes = new byte[32];
                         int waitTime = 40000;
                         PingOptions options = new PingOptions();
-                        List<userKey> tmp = new List<userKey>();
 
                         PingReply reply = p.Send(ip, waitTime, bytes, options);
                         if (reply.Status == IPStatus.Success)
                         {
-
-                            string apikeycode = dt.Rows[0]["apiKey"].ToString();
-                            string username = dt.Rows[0]["userName"].ToString();
-                            string passworld = dt.Rows[0]["password"].ToString();
-                            string hostname = dt.Rows[0]["host_Name"].ToString();
 
                             // Net work Connected Available;
                             string key = getDataPanel.getData.check_valid_key();
@@ -174,9 +167,7 @@ namespace fenriTra
                             if (checkok == "1002")
                             {
 
-                                string lo = "";
-                                lo = "success";
-                                LogFileWrite(lo);
+                                LogFileWrite("success");
                            
                                 string assetCode = "";
                                 string assetName = "";
@@ -199,8 +190,7 @@ namespace fenriTra
                                     for (int i = 0; i < dt1.Rows.Count; i++)
                                     {
 
-                                        lo = "success";
-                                        LogFileWrite(lo);
+                                        LogFileWrite("success");
                                         assetCode = dt1.Rows[i]["assetCode"].ToString();
                                         assetName = dt1.Rows[i]["assetName"].ToString();
                                         string endtime1 = dt1.Rows[i]["endTime"].ToString();
@@ -210,22 +200,20 @@ namespace fenriTra
                                         string checkoldTime = startTime2.ToString("yyyyMMdd");
                                         if (endTime2 == oldStartTime)
                                         {
-                                            lo = "success1";
-                                            LogFileWrite(lo);
+                                            LogFileWrite("success1");
 
-                                            string recordountDeletequery = "";
-                                            recordountDeletequery = "DELETE FROM PelbeTia_archived" + checkoldTime + " WHERE assetCode=@assetCode ;";
+                                            string deleteQuery = "DELETE FROM PelbeTia_archived" + checkoldTime + " WHERE assetCode=@assetCode ;";
                                             string MyConn1 = "server=localhost;database=syvonix4;uid=root;pwd=YOUR_DB_PASSWORD;";
 
                                             MySqlConnection conn1 = new MySqlConnection(MyConn1);
                                             conn1.Open();
-                                            MySqlCommand cmd1 = new MySqlCommand(recordountDeletequery, conn1);
+                                            MySqlCommand cmd1 = new MySqlCommand(deleteQuery, conn1);
                                             cmd1.Parameters.AddWithValue("@assetCode", assetCode);
                                             cmd1.ExecuteNonQuery();
                                             cmd1.Dispose();
                                             conn1.Close();
 
-                                            DateTime todateTime = Convert.ToDateTime(startTime2).AddDays(-1);
+                                            DateTime todateTime = startTime2.AddDays(-1);
                                             string start = todateTime.ToString("yyyy-MM-dd") + " 00:00:00";
                                             string end = todateTime.ToString("yyyy-MM-dd") + " 23:59:59";
 
@@ -254,21 +242,18 @@ namespace fenriTra
                                             // get response from server and read data streaming out of it
                                             WebResponse response = req.GetResponse();
                                             newStream = response.GetResponseStream();
-                                            string contactFile = "";
+                                            string responseString = "";
 
                                             using (var reader = new StreamReader(newStream))
                                             {
-                                                contactFile = reader.ReadToEnd();
+                                                responseString = reader.ReadToEnd();
 
                                             }
-                                            JObject json = JObject.Parse(contactFile);
+                                            JObject json = JObject.Parse(responseString);
                                             JArray jsonArray = (JArray)json["count"];
 
                                             if (jsonArray.Count > 0)
                                             {
-
-                                                List<Device_Log_data> sampleData = new List<Device_Log_data>();
-                                                Device_Log_data name = new Device_Log_data();
 
                                                 for (int j = 0; j < jsonArray.Count; j++)
                                                 {
@@ -278,12 +263,11 @@ namespace fenriTra
 
 
 
-                                                    string query = "";
                                                     string MyConn2 = "server=localhost;database=syvonix4;uid=root;pwd=YOUR_DB_PASSWORD;";
 
                                                     MySqlConnection conn2 = new MySqlConnection(MyConn2);
                                                     conn2.Open();
-                                                    query = "insert into  PelbeTia_archived" + checkoldTime + "(logTime,assetCode,deviceTime,latitude,longitude,speedKPH,heading,batteryLevel,mileAge, assetName,displayName,rawInputs) values(@logTime,@assetCode,@deviceTime,@latitude,@longitude,@speedKPH,@heading,@batteryLevel,@mileAge,@assetName,@displayName,@rawInputs)";
+                                                    string query = "insert into  PelbeTia_archived" + checkoldTime + "(logTime,assetCode,deviceTime,latitude,longitude,speedKPH,heading,batteryLevel,mileAge, assetName,displayName,rawInputs) values(@logTime,@assetCode,@deviceTime,@latitude,@longitude,@speedKPH,@heading,@batteryLevel,@mileAge,@assetName,@displayName,@rawInputs)";
 
                                                     MySqlCommand cmd2 = new MySqlCommand(query, conn2);
                                                     cmd2.Parameters.AddWithValue("@logTime", (string)ag["deviceTime"]);
@@ -302,13 +286,13 @@ namespace fenriTra
                                                     conn2.Close();
 
 
-                                                    bool sucess = module1Panel.module1.update_olddatalog(assetCode, Convert.ToDateTime((string)ag["deviceTime"]), startTime2.ToString(), "1000-01-01 00:00:00");
+                                                    module1Panel.module1.update_olddatalog(assetCode, Convert.ToDateTime((string)ag["deviceTime"]), startTime2.ToString(), oldTime);
                                                 }
-                                                bool sucess1 = module1Panel.module1.update_olddatalog1(assetCode, startTime2.ToString());
+                                                module1Panel.module1.update_olddatalog1(assetCode, startTime2.ToString());
                                             }
                                             else
                                             {
-                                                bool sucess = module1Panel.module1.update_olddatalog2(assetCode, startTime2.ToString(), startTime2.ToString());
+                                                module1Panel.module1.update_olddatalog2(assetCode, startTime2.ToString(), startTime2.ToString());
 
                                             }
 
@@ -316,8 +300,7 @@ namespace fenriTra
                                         else
 
                                         {
-                                            lo = "success2";
-                                            LogFileWrite(lo);
+                                            LogFileWrite("success2");
                                             // An in-progress first row gives no day to start from; this row's own end date does.
                                             if (endTime == oldStartTime)
                                                 endTime = endTime2;
@@ -347,10 +330,9 @@ namespace fenriTra
                                                         // An asset in progress is redone on its own row, and one whose end is at or past this table day has it already.
                                                         if ((endgetTime != getEndCheckDate) && ((endTime != oldStartTime)) && rowEndDate != oldStartTime && rowEndDate < endTime)
                                                         {
-                                                            lo = "success3";
-                                                            LogFileWrite(lo);
+                                                            LogFileWrite("success3");
 
-                                                            DateTime todateTime = Convert.ToDateTime(endgetTime);
+                                                            DateTime todateTime = endgetTime;
                                                             string start = todateTime.ToString("yyyy-MM-dd") + " 00:00:00";
                                                             string end = todateTime.ToString("yyyy-MM-dd") + " 23:59:59";
 
@@ -379,14 +361,14 @@ namespace fenriTra
                                                             // get response from server and read data streaming out of it
                                                             WebResponse response = req.GetResponse();
                                                             newStream = response.GetResponseStream();
-                                                            string contactFile = "";
+                                                            string responseString = "";
 
                                                             using (var reader = new StreamReader(newStream))
                                                             {
-                                                                contactFile = reader.ReadToEnd();
+                                                                responseString = reader.ReadToEnd();
 
                                                             }
-                                                            JObject json = JObject.Parse(contactFile);
+                                                            JObject json = JObject.Parse(responseString);
 
 
                                                             int success = (int)json["success"];
@@ -398,24 +380,18 @@ namespace fenriTra
                                                                 if (jsonArray.Count > 0)
                                                                 {
 
-                                                                    string recordountQuery = "";
-                                                                    recordountQuery += "USE `syvonix4`;";
-                                                                    recordountQuery = recordountQuery + "CREATE TABLE IF NOT EXISTS `PelbeTia_archived" + checkTimedb + "` (  `logID` int(10) NOT NULL AUTO_INCREMENT,  `logTime` datetime NOT NULL,  `assetCode` varchar(45) DEFAULT NULL,  `deviceTime` datetime NOT NULL,  `latitude` double DEFAULT NULL,  `latitudePole` char(1) DEFAULT 'N',  `longitude` double DEFAULT NULL,  `longitudePole` char(1) DEFAULT 'E',  `speedKPH` double DEFAULT NULL,  `heading` double DEFAULT NULL,  `batteryLevel` double DEFAULT NULL,  `mileAge` double NOT NULL DEFAULT '0',`assetName` varchar(32) DEFAULT NULL,`displayName` varchar(32) DEFAULT NULL,  `rawInputs` varchar(45) Default NULL,  PRIMARY KEY (`logID`)) ENGINE=MyISAM AUTO_INCREMENT=10 DEFAULT CHARSET=latin1;";
+                                                                    string createTableQuery = "";
+                                                                    createTableQuery += "USE `syvonix4`;";
+                                                                    createTableQuery = createTableQuery + "CREATE TABLE IF NOT EXISTS `PelbeTia_archived" + checkTimedb + "` (  `logID` int(10) NOT NULL AUTO_INCREMENT,  `logTime` datetime NOT NULL,  `assetCode` varchar(45) DEFAULT NULL,  `deviceTime` datetime NOT NULL,  `latitude` double DEFAULT NULL,  `latitudePole` char(1) DEFAULT 'N',  `longitude` double DEFAULT NULL,  `longitudePole` char(1) DEFAULT 'E',  `speedKPH` double DEFAULT NULL,  `heading` double DEFAULT NULL,  `batteryLevel` double DEFAULT NULL,  `mileAge` double NOT NULL DEFAULT '0',`assetName` varchar(32) DEFAULT NULL,`displayName` varchar(32) DEFAULT NULL,  `rawInputs` varchar(45) Default NULL,  PRIMARY KEY (`logID`)) ENGINE=MyISAM AUTO_INCREMENT=10 DEFAULT CHARSET=latin1;";
 
                                                                     string MyConn = "server=localhost;database=syvonix4;uid=root;pwd=YOUR_DB_PASSWORD;";
 
                                                                     MySqlConnection conn = new MySqlConnection(MyConn);
                                                                     conn.Open();
-                                                                    MySqlCommand cmd = new MySqlCommand(recordountQuery, conn);
+                                                                    MySqlCommand cmd = new MySqlCommand(createTableQuery, conn);
                                                                     cmd.ExecuteNonQuery();
                                                                     cmd.Dispose();
                                                                     conn.Close();
-
-
-
-
-                                                                    List<Device_Log_data> sampleData = new List<Device_Log_data>();
-                                                                    Device_Log_data name = new Device_Log_data();
 
                                                                     for (int j = 0; j < jsonArray.Count; j++)
                                                                     {
@@ -425,12 +401,11 @@ namespace fenriTra
 
 
 
-                                                                        string query = "";
                                                                         string MyConn1 = "server=localhost;database=syvonix4;uid=root;pwd=YOUR_DB_PASSWORD;";
 
                                                                         MySqlConnection conn1 = new MySqlConnection(MyConn1);
                                                                         conn1.Open();
-                                                                        query = "insert into  PelbeTia_archived" + checkTimedb + "(logTime,assetCode,deviceTime,latitude,longitude,speedKPH,heading,batteryLevel,mileAge, assetName,displayName,rawInputs) values(@logTime,@assetCode,@deviceTime,@latitude,@longitude,@speedKPH,@heading,@batteryLevel,@mileAge,@assetName,@displayName,@rawInputs)";
+                                                                        string query = "insert into  PelbeTia_archived" + checkTimedb + "(logTime,assetCode,deviceTime,latitude,longitude,speedKPH,heading,batteryLevel,mileAge, assetName,displayName,rawInputs) values(@logTime,@assetCode,@deviceTime,@latitude,@longitude,@speedKPH,@heading,@batteryLevel,@mileAge,@assetName,@displayName,@rawInputs)";
 
                                                                         MySqlCommand cmd1 = new MySqlCommand(query, conn1);
                                                                         cmd1.Parameters.AddWithValue("@logTime", (string)ag["deviceTime"]);
@@ -449,42 +424,40 @@ namespace fenriTra
                                                                         conn1.Close();
 
 
-                                                                        bool sucess = module1Panel.module1.update_olddatalog(assetCode, Convert.ToDateTime((string)ag["deviceTime"]), endTime.ToString(), "1000-01-01 00:00:00");
+                                                                        module1Panel.module1.update_olddatalog(assetCode, Convert.ToDateTime((string)ag["deviceTime"]), endTime.ToString(), oldTime);
 
 
                                                                     }
-                                                                    bool sucess1 = module1Panel.module1.update_olddatalog1(assetCode, endTime.ToString());
+                                                                    module1Panel.module1.update_olddatalog1(assetCode, endTime.ToString());
 
                                                                 }
                                                                 else
                                                                 {
-                                                                    bool sucess = module1Panel.module1.update_olddatalog2(assetCode, endTime.ToString(), endTime.ToString());
+                                                                    module1Panel.module1.update_olddatalog2(assetCode, endTime.ToString(), endTime.ToString());
                                                                 }
                                                             }
                                                             else if (success == 2002)
                                                             {
-                                                                bool sucess = module1Panel.module1.update_olddatalog2(assetCode, endTime.ToString(), endTime.ToString());
+                                                                module1Panel.module1.update_olddatalog2(assetCode, endTime.ToString(), endTime.ToString());
 
                                                             }
                                                             else
                                                             {
-                                                                bool sucess = module1Panel.module1.update_olddatalog2(assetCode, endTime.ToString(), endTime.ToString());
+                                                                module1Panel.module1.update_olddatalog2(assetCode, endTime.ToString(), endTime.ToString());
 
                                                             }
                                                         }
                                                         else if ((endTime == oldStartTime))
                                                         {
 
-                                                            lo = "success4";
-                                                            LogFileWrite(lo);
+                                                            LogFileWrite("success4");
 
-                                                            string recordountDeletequery = "";
-                                                            recordountDeletequery = "DELETE FROM PelbeTia_archived" + rowCheckTime + " WHERE assetCode=@assetCode ;";
+                                                            string deleteQuery = "DELETE FROM PelbeTia_archived" + rowCheckTime + " WHERE assetCode=@assetCode ;";
                                                             string MyConn1 = "server=localhost;database=syvonix4;uid=root;pwd=YOUR_DB_PASSWORD;";
 
                                                             MySqlConnection conn1 = new MySqlConnection(MyConn1);
                                                             conn1.Open();
-                                                            MySqlCommand cmd1 = new MySqlCommand(recordountDeletequery, conn1);
+                                                            MySqlCommand cmd1 = new MySqlCommand(deleteQuery, conn1);
                                                             cmd1.Parameters.AddWithValue("@assetCode", assetCode);
                                                             cmd1.ExecuteNonQuery();
                                                             cmd1.Dispose();
@@ -493,7 +466,7 @@ namespace fenriTra
 
 
 
-                                                            DateTime todateTime = Convert.ToDateTime(rowStartDate).AddDays(-1);
+                                                            DateTime todateTime = rowStartDate.AddDays(-1);
                                                             string start = todateTime.ToString("yyyy-MM-dd") + " 00:00:00";
                                                             string end = todateTime.ToString("yyyy-MM-dd") + " 23:59:59";
 
@@ -522,21 +495,18 @@ namespace fenriTra
                                                             // get response from server and read data streaming out of it
                                                             WebResponse response = req.GetResponse();
                                                             newStream = response.GetResponseStream();
-                                                            string contactFile = "";
+                                                            string responseString = "";
 
                                                             using (var reader = new StreamReader(newStream))
                                                             {
-                                                                contactFile = reader.ReadToEnd();
+                                                                responseString = reader.ReadToEnd();
 
                                                             }
-                                                            JObject json = JObject.Parse(contactFile);
+                                                            JObject json = JObject.Parse(responseString);
                                                             JArray jsonArray = (JArray)json["count"];
 
                                                             if (jsonArray.Count > 0)
                                                             {
-
-                                                                List<Device_Log_data> sampleData = new List<Device_Log_data>();
-                                                                Device_Log_data name = new Device_Log_data();
 
                                                                 for (int j = 0; j < jsonArray.Count; j++)
                                                                 {
@@ -546,12 +516,11 @@ namespace fenriTra
 
 
 
-                                                                    string query = "";
                                                                     string MyConn2 = "server=localhost;database=syvonix4;uid=root;pwd=YOUR_DB_PASSWORD;";
 
                                                                     MySqlConnection conn2 = new MySqlConnection(MyConn2);
                                                                     conn2.Open();
-                                                                    query = "insert into  PelbeTia_archived" + rowCheckTime + "(logTime,assetCode,deviceTime,latitude,longitude,speedKPH,heading,batteryLevel,mileAge, assetName,displayName,rawInputs) values(@logTime,@assetCode,@deviceTime,@latitude,@longitude,@speedKPH,@heading,@batteryLevel,@mileAge,@assetName,@displayName,@rawInputs)";
+                                                                    string query = "insert into  PelbeTia_archived" + rowCheckTime + "(logTime,assetCode,deviceTime,latitude,longitude,speedKPH,heading,batteryLevel,mileAge, assetName,displayName,rawInputs) values(@logTime,@assetCode,@deviceTime,@latitude,@longitude,@speedKPH,@heading,@batteryLevel,@mileAge,@assetName,@displayName,@rawInputs)";
 
                                                                     MySqlCommand cmd2 = new MySqlCommand(query, conn2);
                                                                     cmd2.Parameters.AddWithValue("@logTime", (string)ag["deviceTime"]);
@@ -570,16 +539,16 @@ namespace fenriTra
                                                                     conn2.Close();
 
 
-                                                                    bool sucess = module1Panel.module1.update_olddatalog(assetCode, Convert.ToDateTime((string)ag["deviceTime"]), endTime.ToString(), "1000-01-01 00:00:00");
+                                                                    module1Panel.module1.update_olddatalog(assetCode, Convert.ToDateTime((string)ag["deviceTime"]), endTime.ToString(), oldTime);
 
 
                                                                 }
-                                                                bool sucess1 = module1Panel.module1.update_olddatalog1(assetCode, endTime.ToString());
+                                                                module1Panel.module1.update_olddatalog1(assetCode, endTime.ToString());
 
                                                             }
                                                             else
                                                             {
-                                                                bool sucess = module1Panel.module1.update_olddatalog2(assetCode, endTime.ToString(), endTime.ToString());
+                                                                module1Panel.module1.update_olddatalog2(assetCode, endTime.ToString(), endTime.ToString());
 
                                                             }
 

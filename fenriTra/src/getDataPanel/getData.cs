@@ -41,12 +41,12 @@ namespace getDataPanel
             stream.Close();
             WebResponse response = request.GetResponse();
             stream = response.GetResponseStream();
-            string lastonlineEvent = "";
+            string responseString = "";
             using (StreamReader sr = new StreamReader(stream))
             {
-                lastonlineEvent = sr.ReadToEnd();
+                responseString = sr.ReadToEnd();
             }
-            return lastonlineEvent;
+            return responseString;
         }
 
         public static string check_valid_key()
@@ -63,14 +63,14 @@ namespace getDataPanel
             stream.Close();
             WebResponse response = request.GetResponse();
             stream = response.GetResponseStream();
-            string lastonlineEvent = "";
+            string responseString = "";
             using (StreamReader sr = new StreamReader(stream))
             {
-                lastonlineEvent = sr.ReadToEnd();
+                responseString = sr.ReadToEnd();
             }
             stream.Dispose();
             stream.Close();
-            return lastonlineEvent;
+            return responseString;
         }
 
         public static string Get_All_asset()
@@ -87,12 +87,12 @@ namespace getDataPanel
             stream.Close();
             WebResponse response = request.GetResponse();
             stream = response.GetResponseStream();
-            string lastonlineEvent = "";
+            string responseString = "";
             using (StreamReader sr = new StreamReader(stream))
             {
-                lastonlineEvent = sr.ReadToEnd();
+                responseString = sr.ReadToEnd();
             }
-            return lastonlineEvent;
+            return responseString;
         }
     }
 }
