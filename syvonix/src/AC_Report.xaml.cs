@@ -120,7 +120,7 @@ namespace syvonix
                         TimeSpan timeDiff = new TimeSpan();
                         // A rawInputs string shorter than 8 characters leaves the period state
                         // unchanged.
-                        int rawLength = Convert.ToInt32(dt1.Rows[i]["rawInputs"].ToString().Length);
+                        int rawLength = dt1.Rows[i]["rawInputs"].ToString().Length;
                         DateTime dd = Convert.ToDateTime(dt1.Rows[i]["deviceTime"].ToString());
                         if (rawLength < 8)
                         {

@@ -113,7 +113,7 @@ namespace syvoNix
                     for (int i = 0; i < dt1.Rows.Count; i++)
                     {
                         TimeSpan startTime_ign_diff = new TimeSpan();
-                        int a1 = Convert.ToInt32(dt1.Rows[i]["rawInputs"].ToString().Length);
+                        int a1 = dt1.Rows[i]["rawInputs"].ToString().Length;
                         DateTime date = Convert.ToDateTime(dt1.Rows[i]["deviceTime"].ToString());
                         String camio = null;
                         // A value shorter than 8 characters yields neither "1" nor "0", so the row

@@ -73,7 +73,7 @@ namespace syvonix
                     {
                         TimeSpan timeDifference = default(TimeSpan);
                         // Rows whose rawInputs is shorter than 8 characters are skipped.
-                        int attribute = Convert.ToInt32(dt1.Rows[j]["rawInputs"].ToString().Length);
+                        int attribute = dt1.Rows[j]["rawInputs"].ToString().Length;
                         DateTime logTime = Convert.ToDateTime(dt1.Rows[j]["deviceTime"].ToString());
                         if (attribute < 8)
                         {

@@ -98,7 +98,7 @@ namespace syvoNix
                         address = streetaddress.FirstNode.ToString();
                         break;
                     }
-                    int datastring = Convert.ToInt32(dt.Rows[i]["rawInputs"].ToString().Length);
+                    int datastring = dt.Rows[i]["rawInputs"].ToString().Length;
                     // Character 0 is power, 1 is camera and 2 is ignition. With fewer than 5
                     // characters all three show OFF. The ignition report needs 8 characters to
                     // read the same flag, so a value of 5 to 7 characters shows ignition here but

@@ -46,109 +46,105 @@ namespace syvonix
         /// 10000 ticked vehicles throws, and the catch there stops the drawing.
         /// </summary>
         GMapMarkerImage[] marker = new GMapMarkerImage[10000];
-        /// <summary>
-        /// Only the public property names are seen by serializers; the private field names have no
-        /// tie to them.
-        /// </summary>
         public class Device_Log_data
         {
-            string address;
+            string _assetcodesuccess;
 
             public string assetcodesuccess{
 
-                get { return address; }
-                set { address = value; }
+                get { return _assetcodesuccess; }
+                set { _assetcodesuccess = value; }
             }
 
-             string phone;
+             string _assetcodemessage;
 
             public string assetcodemessage
             {
-                get { return phone; }
-                set { phone = value; }
+                get { return _assetcodemessage; }
+                set { _assetcodemessage = value; }
             }
 
-            string Name;
+            string _deviceTime;
 
             public string deviceTime
             {
-                get { return Name; }
-                set { Name = value; }
+                get { return _deviceTime; }
+                set { _deviceTime = value; }
             }
 
-            string Email;
+            string _latitude;
 
             public string latitude
             {
-                get { return Email; }
-                set { Email = value; }
+                get { return _latitude; }
+                set { _latitude = value; }
             }
 
-            string ID;
+            string _longitude;
 
             public string longitude
             {
-                get { return ID; }
-                set { ID = value; }
+                get { return _longitude; }
+                set { _longitude = value; }
             }
 
-            string Date;
+            string _speedKPH;
 
             public string speedKPH
             {
-                get { return Date; }
-                set { Date = value; }
+                get { return _speedKPH; }
+                set { _speedKPH = value; }
             }
 
-            string bandwidth;
+            string _heading;
 
             public string heading
             {
-                get { return bandwidth; }
-                set { bandwidth = value; }
+                get { return _heading; }
+                set { _heading = value; }
             }
 
-            string status;
+            string _batteryLevel;
 
             public string batteryLevel
             {
-                get { return status; }
-                set { status = value; }
+                get { return _batteryLevel; }
+                set { _batteryLevel = value; }
             }
 
-            string method;
+            string _mileAge;
 
             public string mileAge
             {
-                get { return method; }
-                set { method = value; }
+                get { return _mileAge; }
+                set { _mileAge = value; }
             }
 
-            string test;
+            string _rawInputs;
 
             public string rawInputs
             {
-                get { return test; }
-                set { test = value; }
+                get { return _rawInputs; }
+                set { _rawInputs = value; }
             }
         }
 
         public class Device_Log
         {
-            string Response;
+            string _success;
 
             public string success
             {
-                get { return Response; }
-                set { Response = value; }
+                get { return _success; }
+                set { _success = value; }
             }
 
-            string Country;
+            string _message;
 
             public string message
             {
-                get { return Country; }
-                set { Country = value; }
+                get { return _message; }
+                set { _message = value; }
             }
 
             
@@ -165,24 +161,24 @@ namespace syvonix
         {
            
           
-                string devicebmacList = "";
+                string assetCodeList = "";
                 DataTable dt = mdu.SelectAllAssets();
                 if (dt.Rows.Count > 0)
                 {
                     for (int i = 0; i < dt.Rows.Count; i++)
                     {
-                        devicebmacList += dt.Rows[i]["assetCode"].ToString() + ",";
+                        assetCodeList += dt.Rows[i]["assetCode"].ToString() + ",";
 
                     }
                 }
                 // Drops the trailing comma, so "A1,B2," becomes "A1,B2". With no assets the field
                 // is sent empty.
-                devicebmacList = devicebmacList.TrimEnd(',');
+                assetCodeList = assetCodeList.TrimEnd(',');
 
                 System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
                 // The code list is encoded as one value, so its commas travel as %2C and are not
                 // field separators.
-                string postData = "userName=" + FormEncode(globalClass.userName) + "&passCode=" + FormEncode(globalClass.password1) + "&apiKey=" + FormEncode(globalClass.apiKey) + "&assetCode=" + FormEncode(devicebmacList) + "&action=getlivedata";
+                string postData = "userName=" + FormEncode(globalClass.userName) + "&passCode=" + FormEncode(globalClass.password1) + "&apiKey=" + FormEncode(globalClass.apiKey) + "&assetCode=" + FormEncode(assetCodeList) + "&action=getlivedata";
 
                 // ASCII is enough because every value has already been percent-encoded.
                 byte[] data = encoding.GetBytes(postData);

@@ -39,18 +39,15 @@ namespace syvonix
             else
             {
                 this.Hide();
-                superLogin surname = new superLogin();
+                superLogin superLoginWindow = new superLogin();
 
-                surname.ShowDialog();
+                superLoginWindow.ShowDialog();
             }
         }
 
 
         private void btnLogin_Click(object sender, RoutedEventArgs e)
         {
-
-            string userName1 = txtUserName.Text;
-            string password1 = txtPassword.Password;
 
 
 
@@ -71,7 +68,7 @@ namespace syvonix
                             globalClass.hostName = dt.Rows[0]["host_Name"].ToString();
                             globalClass.userID = Convert.ToInt32(dt.Rows[0]["profileID"].ToString());
 
-                            bool check2 = module.updateLogindetail(Convert.ToDateTime(System.DateTime.Now), txtUserName.Text, txtPassword.Password);
+                            bool check2 = module.updateLogindetail(DateTime.Now, txtUserName.Text, txtPassword.Password);
 
                             if (check2)
                             {
@@ -117,9 +114,9 @@ namespace syvonix
             else
             {
                 this.Hide();
-                superLogin surname = new superLogin();
+                superLogin superLoginWindow = new superLogin();
 
-                surname.ShowDialog();
+                superLoginWindow.ShowDialog();
             }
 
         }

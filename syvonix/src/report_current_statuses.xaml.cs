@@ -133,19 +133,19 @@ namespace syvonix
         /// </summary>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            double scrr = 0;
-            Game[] myArticles = new Game[listdevicelist.Items.Count];
+            double speed = 0;
+            Game[] gaugeItems = new Game[listdevicelist.Items.Count];
             for (int jj = 0; jj < listdevicelist.Items.Count; jj++)
             {
-                var myPesenter = (ContentPresenter)listdevicelist.ItemContainerGenerator.ContainerFromItem(listdevicelist.Items[jj]);
-                CircularGaugeControl gauge = myPesenter.ContentTemplate.FindName("myGauge1", myPesenter) as CircularGaugeControl;
-                scrr = Convert.ToDouble(gauge.CurrentValue);
-                myArticles[jj] = new Game(0);
+                var presenter = (ContentPresenter)listdevicelist.ItemContainerGenerator.ContainerFromItem(listdevicelist.Items[jj]);
+                CircularGaugeControl gauge = presenter.ContentTemplate.FindName("myGauge1", presenter) as CircularGaugeControl;
+                speed = Convert.ToDouble(gauge.CurrentValue);
+                gaugeItems[jj] = new Game(0);
                 // The DataContext is set first, so the Score assignment below raises
                 // PropertyChanged on the object the gauge is bound to.
-                gauge.DataContext = myArticles[jj];
-                myArticles[jj].Score = scrr;
-                myArticles[jj].Title = Convert.ToString(scrr) + "km/h";
+                gauge.DataContext = gaugeItems[jj];
+                gaugeItems[jj].Score = speed;
+                gaugeItems[jj].Title = Convert.ToString(speed) + "km/h";
             }
             
         }

@@ -284,10 +284,10 @@ namespace syvonix
                         img1.Source = bmi;
                         img1.Width = 20;
                         img1.Height = 20;
-                        var inlineUiJapanese = new InlineUIContainer(img1);
+                        var inlineImage = new InlineUIContainer(img1);
                         TableRow targetRow = new TableRow();
                         trg.Rows.Add(targetRow);
-                        Paragraph para1 = new Paragraph(inlineUiJapanese);
+                        Paragraph para1 = new Paragraph(inlineImage);
                         TextBlock head1 = new TextBlock();
                         Hyperlink hl = new Hyperlink(new Run("" + rt.speedKPH + " kmph at " + rt.deviceTime + ""));
                         // Index of this entry in routelist1, used by hl_Click to find its marker.
@@ -307,10 +307,10 @@ namespace syvonix
                         img1.Source = bmi;
                         img1.Width = 20;
                         img1.Height = 20;
-                        var inlineUiJapanese = new InlineUIContainer(img1);
+                        var inlineImage = new InlineUIContainer(img1);
                         TableRow targetRow = new TableRow();
                         trg.Rows.Add(targetRow);
-                        Paragraph para1 = new Paragraph(inlineUiJapanese);
+                        Paragraph para1 = new Paragraph(inlineImage);
                         TextBlock head1 = new TextBlock();
                         Hyperlink hl = new Hyperlink(new Run("" + rt.speedKPH + " kmph at " + rt.deviceTime + ""));
                         hl.CommandParameter = count;
@@ -336,11 +336,11 @@ namespace syvonix
                             img1.Source = bmi;
                             img1.Width = 20;
                             img1.Height = 20;
-                            var inlineUiJapanese = new InlineUIContainer(img1);
+                            var inlineImage = new InlineUIContainer(img1);
 
                             TableRow targetRow = new TableRow();
                             trg.Rows.Add(targetRow);
-                            Paragraph para1 = new Paragraph(inlineUiJapanese);
+                            Paragraph para1 = new Paragraph(inlineImage);
                             TextBlock head1 = new TextBlock();
                             Hyperlink hl = new Hyperlink(new Run("" + rt.speedKPH + " kmph at " + rt.deviceTime + ""));
                             hl.CommandParameter = count;
@@ -359,11 +359,11 @@ namespace syvonix
                             img1.Source = bmi;
                             img1.Width = 20;
                             img1.Height = 20;
-                            var inlineUiJapanese = new InlineUIContainer(img1);
+                            var inlineImage = new InlineUIContainer(img1);
 
                             TableRow targetRow = new TableRow();
                             trg.Rows.Add(targetRow);
-                            Paragraph para1 = new Paragraph(inlineUiJapanese);
+                            Paragraph para1 = new Paragraph(inlineImage);
                             TextBlock head1 = new TextBlock();
                             
                             Hyperlink hl = new Hyperlink(new Run("" + rt.speedKPH + " kmph at " + rt.deviceTime + ""));
@@ -384,10 +384,10 @@ namespace syvonix
                         img1.Source = bmi;
                         img1.Width = 20;
                         img1.Height = 20;
-                        var inlineUiJapanese = new InlineUIContainer(img1);
+                        var inlineImage = new InlineUIContainer(img1);
                         TableRow targetRow = new TableRow();
                         trg.Rows.Add(targetRow);
-                        Paragraph para1 = new Paragraph(inlineUiJapanese);
+                        Paragraph para1 = new Paragraph(inlineImage);
                         TextBlock head1 = new TextBlock();
                         Hyperlink hl = new Hyperlink(new Run("" + rt.speedKPH + " kmph at " + rt.deviceTime + ""));
                         hl.CommandParameter = count;

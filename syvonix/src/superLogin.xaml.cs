@@ -114,17 +114,12 @@ namespace syvonix
                         byte[] buffer = new byte[32];
                         int timeout = 1000;
                         PingOptions pingOptions = new PingOptions();
-                        List<userKey> jsonitem = new List<userKey>();
                         // A one-second ping with a 32-byte buffer decides whether the internet is
                         // reachable; any reply status other than Success stops the setup with a
                         // message.
                         PingReply reply = pingSender.Send(host, timeout, buffer, pingOptions);
                         if (reply.Status == IPStatus.Success)
                         {
-                            string userName = this.txtUserName.Text;
-                            string password1 = this.txtPassword.Password;
-                            string hostName = this.txtHostName.Text;
-                            string apiKey = this.txtApikey.Text;
 
                             string resultCheckKeyString = gdata.check_valid_key();
                             var resultCheckKey = Newtonsoft.Json.JsonConvert.DeserializeObject<result>(resultCheckKeyString);
@@ -134,7 +129,7 @@ namespace syvonix
                             if (returnFlag1== "1002")
                             {
                                 // The same current time is passed for both date arguments.
-                                bool insertFlag_profile = module.insertprofileAccount(this.txtUserName.Text, this.txtPassword.Password, this.txtHostName.Text, this.txtApikey.Text, Convert.ToDateTime(System.DateTime.Now), Convert.ToDateTime(System.DateTime.Now));
+                                bool insertFlag_profile = module.insertprofileAccount(this.txtUserName.Text, this.txtPassword.Password, this.txtHostName.Text, this.txtApikey.Text, DateTime.Now, DateTime.Now);
                                 if (insertFlag_profile == true)
                                 {
                                     //Get assets function
@@ -147,11 +142,11 @@ namespace syvonix
                                         var returnFlag_asset = module.insertAsset(resultAsset.data[i].assetName, resultAsset.data[i].assetCode);
                                         if (returnFlag_asset == true)
                                         {
-                                            var returnFlag_account_device = module.insertAccountDevice(resultAsset.data[i].assetCode, 10, 300, 1800, resultAsset.data[i].assetName);
+                                            module.insertAccountDevice(resultAsset.data[i].assetCode, 10, 300, 1800, resultAsset.data[i].assetName);
                                             // The current log starts as "New" for both values and
                                             // is overwritten below by the device log import.
-                                            var returnFlag_currentlog = module.insert_currentlog(resultAsset.data[i].assetCode, "New", "New", resultAsset.data[i].assetName);
-                                            var returnFlag_1 = module.insert_olddatalog(resultAsset.data[i].assetCode, "1000-01-01 00:00:00", Convert.ToDateTime(System.DateTime.Now).ToString("yyyy-MM-dd"), Convert.ToDateTime(System.DateTime.Now).ToString("yyyy-MM-dd"), resultAsset.data[i].assetName);
+                                            module.insert_currentlog(resultAsset.data[i].assetCode, "New", "New", resultAsset.data[i].assetName);
+                                            module.insert_olddatalog(resultAsset.data[i].assetCode, "1000-01-01 00:00:00", DateTime.Now.ToString("yyyy-MM-dd"), DateTime.Now.ToString("yyyy-MM-dd"), resultAsset.data[i].assetName);
                                         }
                                     }
 
@@ -177,21 +172,19 @@ namespace syvonix
                                             assetcode = dt.Rows[i]["assetCode"].ToString();
                                             assetName = dt.Rows[i]["assetName"].ToString();
                                             JArray retArr = (JArray)json[assetcode];
-                                            List<Device_Log_data> jsonlog = new List<Device_Log_data>();
-                                            Device_Log_data item = new Device_Log_data();
                                             for (int j = 0; retArr != null && j < retArr.Count; j++)
                                             {
                                                 JObject obj = (JObject)retArr[j];
                                                 //insert device log to DB
-                                                var insertFlag_devicecurrenteventlog = module.insertlog_devicecurrenteventlog(Convert.ToDateTime((string)obj["deviceTime"]), assetcode, Convert.ToDateTime((string)obj["deviceTime"]), Convert.ToDouble((string)obj["latitude"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["longitude"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["speedKPH"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["heading"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["batteryLevel"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["mileAge"], CultureInfo.InvariantCulture), Convert.ToDateTime(System.DateTime.Now), (string)obj["rawInputs"]);
+                                                var insertFlag_devicecurrenteventlog = module.insertlog_devicecurrenteventlog(Convert.ToDateTime((string)obj["deviceTime"]), assetcode, Convert.ToDateTime((string)obj["deviceTime"]), Convert.ToDouble((string)obj["latitude"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["longitude"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["speedKPH"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["heading"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["batteryLevel"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["mileAge"], CultureInfo.InvariantCulture), DateTime.Now, (string)obj["rawInputs"]);
                                                 // The current log is updated only when the current
                                                 // event row was inserted; with several entries the
                                                 // last one processed wins.
                                                 if (insertFlag_devicecurrenteventlog == true)
                                                 {
-                                                    var returnFlag_updatecurentlog = module.update_currentlog(assetcode, Convert.ToString((string)obj["deviceTime"]), Convert.ToDateTime(System.DateTime.Now).ToString(), assetName);
+                                                    module.update_currentlog(assetcode, (string)obj["deviceTime"], DateTime.Now.ToString(), assetName);
                                                 }
-                                                var insertFlag_devicelog = module.insertlog_deviceeventlog(Convert.ToDateTime((string)obj["deviceTime"]), assetcode, Convert.ToDateTime((string)obj["deviceTime"]), Convert.ToDouble((string)obj["latitude"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["longitude"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["speedKPH"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["heading"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["batteryLevel"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["mileAge"], CultureInfo.InvariantCulture), rawInputs, Convert.ToDateTime(System.DateTime.Now), (string)obj["rawInputs"]);
+                                                module.insertlog_deviceeventlog(Convert.ToDateTime((string)obj["deviceTime"]), assetcode, Convert.ToDateTime((string)obj["deviceTime"]), Convert.ToDouble((string)obj["latitude"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["longitude"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["speedKPH"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["heading"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["batteryLevel"], CultureInfo.InvariantCulture), Convert.ToDouble((string)obj["mileAge"], CultureInfo.InvariantCulture), rawInputs, DateTime.Now, (string)obj["rawInputs"]);
                                             }
                                         }
                                         // The window is hidden only when at least one local asset
