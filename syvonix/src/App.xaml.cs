@@ -78,13 +78,13 @@ namespace syvonix
                     curr = Directory.GetCurrentDirectory();
                     // Two levels up from the working directory, so C:\App\bin\Debug gives C:\App
                     // and the script path becomes C:\App/images/SetupXS.bat.
-                    string dt1 = Path.GetDirectoryName(curr);
-                    string dt = Path.GetDirectoryName(dt1);
+                    string parentFolder = Path.GetDirectoryName(curr);
+                    string appFolder = Path.GetDirectoryName(parentFolder);
 
 
 
 
-                    string fileBat = dt + @"/images/SetupXS.bat";
+                    string fileBat = appFolder + @"/images/SetupXS.bat";
                     ProcessStartInfo proc = new ProcessStartInfo(fileBat);
                     proc.RedirectStandardOutput = true;
                     proc.WindowStyle = ProcessWindowStyle.Hidden;

@@ -63,8 +63,8 @@ namespace syvonix
                 }
 
                 Hide();
-                superLogin mgv = new superLogin();
-                mgv.ShowDialog();
+                superLogin superLoginWindow = new superLogin();
+                superLoginWindow.ShowDialog();
             }
             else
             {
